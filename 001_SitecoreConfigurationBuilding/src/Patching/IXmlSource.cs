@@ -1,0 +1,10 @@
+namespace Sitecore.Configuration.Building.Patching
+{
+  public interface IXmlSource
+  {
+    /// <summary>
+    /// Name of the source the XML came from.
+    /// </summary>
+    string SourceName { get; }
+  }
+}

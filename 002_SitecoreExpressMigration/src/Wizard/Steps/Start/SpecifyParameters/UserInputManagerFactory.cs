@@ -1,0 +1,12 @@
+using Sitecore.ExpressMigration.Core.LocalStorage.Migrations;
+
+namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters
+{
+  public class UserInputManagerFactory : IUserInputManagerFactory
+  {
+    public IUserInputManager Create(Migration migration)
+    {
+      return new UserInputManager(migration);
+    }
+  }
+}

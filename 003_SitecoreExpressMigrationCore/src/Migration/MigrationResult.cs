@@ -1,0 +1,14 @@
+namespace Sitecore.ExpressMigration.Core.Migration
+{
+    /// <summary>
+    /// Overall run result. Undefined is the default value.
+    /// </summary>
+    public enum MigrationResult
+    {
+        Undefined,
+        Done,
+        DoneWithWarnings,
+        Failed,
+        Cancelled
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sitecore.ExpressMigration.Core.Migration.Status
+{
+    public interface IMigrationMessagesCollectorFactory
+    {
+        IMigrationMessagesCollector Create();
+    }
+}

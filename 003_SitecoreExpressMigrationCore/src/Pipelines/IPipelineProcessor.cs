@@ -1,0 +1,7 @@
+namespace Sitecore.ExpressMigration.Core.Pipelines
+{
+    public interface IPipelineProcessor<in T> where T : PipelineArgs
+    {
+        void Process(T args);
+    }
+}

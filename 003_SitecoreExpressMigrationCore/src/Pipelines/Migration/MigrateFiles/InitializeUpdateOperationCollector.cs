@@ -1,0 +1,35 @@
+using Sitecore.ExpressMigration.Core.Collections;
+using Sitecore.ExpressMigration.Core.Diagnostics;
+using Sitecore.ExpressMigration.Core.LocalStorage;
+
+namespace Sitecore.ExpressMigration.Core.Pipelines.Migration.MigrateFiles
+{
+  /// <summary>
+  /// Creates the collector that batches state and result updates into file storage, unless one was
+  /// already supplied.
+  /// </summary>
+  public class InitializeUpdateOperationCollector : IPipelineProcessor<MigrateFilesArgs>
+  {
+    public int BatchSize { get; set; }
+
+    public InitializeUpdateOperationCollector()
+    {
+      // Updates are written to storage once this many have been collected, plus a final Flush.
+      BatchSize = 10000;
+    }
+
+    public void Process(MigrateFilesArgs args)
+    {
+      if (args.UpdateOperationCollector != null)
+      {
+        return;
+      }
+
+      Assert.PipelineArgsMemberIsNotNull(args.LocalStorage, nameof(args.LocalStorage));
+
+      args.UpdateOperationCollector = new ConcurrentBatchEntityCollector<OperationStateAndResultUpdate>(
+        BatchSize,
+        args.LocalStorage.UpdateStateAndResult);
+    }
+  }
+}

@@ -1,0 +1,3 @@
+namespace Sitecore.ExpressMigration.Core.Population
+{
+}
