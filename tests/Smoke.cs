@@ -1,0 +1,5 @@
+namespace Sitecore.ExpressMigration.Tests
+{
+  using Xunit;
+  public class Smoke { [Fact] public void Runs() { Assert.True(true); } }
+}
