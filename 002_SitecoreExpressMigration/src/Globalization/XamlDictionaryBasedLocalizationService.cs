@@ -25,6 +25,38 @@ namespace Sitecore.ExpressMigration.Globalization
       Translations = dictionary.Keys.Cast<string>().ToDictionary(k => k, k => ((ResourceString)dictionary[k]).Value);
     }
 
+    /// <summary>
+    /// The scoped service starts from a copy of these translations; the reader's own translations
+    /// win over them.
+    /// </summary>
+    protected XamlDictionaryBasedLocalizationService([NotNull] Dictionary<string, string> translations)
+    {
+      Translations = translations;
+    }
+
+    public ILocalizationService CreateScopedService(ITranslationsReader translationsReader)
+    {
+      Assert.ArgumentNotNull(translationsReader, nameof(translationsReader));
+
+      var translations = new Dictionary<string, string>(Translations);
+      foreach (var translation in translationsReader.GetTranslations())
+      {
+        translations[translation.Key] = translation.Value;
+      }
+
+      return new XamlDictionaryBasedLocalizationService(translations);
+    }
+
+    public bool TryTranslateByKey(string key, out string result)
+    {
+      if (Translations.TryGetValue(key, out result))
+        return true;
+
+      // A missing key gives the key itself.
+      result = key;
+      return false;
+    }
+
     public string TranslateByKey(string key)
     {
       string result;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reactive.Disposables;
 using System.Threading.Tasks;
 using Sitecore.ExpressMigration.Common;
 using Sitecore.ExpressMigration.Core.Configuration;
@@ -33,7 +34,7 @@ namespace Sitecore.ExpressMigration.Wizard
   /// Drives step order and transitions, and tracks busy and disabled states as counters so that
   /// nested requests stack.
   /// </summary>
-  public class WizardCore : IWizardCore
+  public class WizardCore : IWizardCore, IWizardController
   {
     public IReadOnlyMutableProperty<IWizardStepBasic> ActiveStepMut => activeStepMut;
 
@@ -130,6 +131,24 @@ namespace Sitecore.ExpressMigration.Wizard
       RefreshMoveAvailabilityAndIsFinal();
     }
 
+    public IDisposable EnterBusyScope()
+    {
+      StartWait();
+      return Disposable.Create(StopWait);
+    }
+
+    public IDisposable EnterDisabledMoveNextScope()
+    {
+      DisableMoveNextStep();
+      return Disposable.Create(EnableMoveNextStep);
+    }
+
+    public IDisposable EnterDisabledMovePrevScope()
+    {
+      DisableMovePreviousStep();
+      return Disposable.Create(EnableMovePreviousStep);
+    }
+
     public void EnableMoveNextStep()
     {
       // The counter is unsigned, so an unbalanced enable would wrap around; the assertion stops
@@ -219,8 +238,12 @@ namespace Sitecore.ExpressMigration.Wizard
           nextStep = GetElementByIndexOrDefault(CoreWizardSteps, nextStepIndex);
         }
         
-        if (nextStep != null)
-          await nextStep.OnBeforeStepEnterAsync(moveKind);
+        // A step that asks to be skipped is passed over in the direction of the move.
+        while (nextStep != null && await nextStep.OnBeforeStepEnterAsync(moveKind) == WizardStepEnterResult.SkipStep)
+        {
+          nextStepIndex += moveKind == WizardMoveKind.ForwardMove ? 1 : -1;
+          nextStep = GetElementByIndexOrDefault(CoreWizardSteps, nextStepIndex);
+        }
 
         // The active step changes only after the new step has accepted entering and before the old
         // step is told it was left.

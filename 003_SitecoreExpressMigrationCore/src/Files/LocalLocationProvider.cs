@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Abstractions;
+using System.Linq;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.Files.Filters;
 using Sitecore.ExpressMigration.Core.Hashing;
@@ -123,22 +124,60 @@ namespace Sitecore.ExpressMigration.Core.Files
       Assert.ArgumentNotNullOrEmpty(relativePath, nameof(relativePath));
 
       var fileAbsolutePath = this.GetAbsoluteFilePath(relativePath);
-      // Unlike the other members, this goes through the file system abstraction for the length, so
-      // a missing file surfaces as that abstraction reports it.
+      // The length comes from the file system abstraction, so a missing file surfaces as that
+      // abstraction reports it.
       var fileInfo = this.FileSystem.FileInfo.FromFileName(fileAbsolutePath);
       return fileInfo.Length;
     }    
 
     /// <inheritdoc />
-    public virtual Stream GetReadFileStream(string relativePath)
+    public virtual Stream OpenFileRead(string relativePath)
     {
       Assert.ArgumentNotNullOrEmpty(relativePath, nameof(relativePath));
 
       var absolutePath = this.GetAbsoluteFilePath(relativePath);
-      // This opens the real disk through FileStream rather than through FileSystem, so a mocked
-      // file system is bypassed here; the caller owns and must dispose the stream.
-      return new FileStream(absolutePath, FileMode.Open, FileAccess.Read);
+      // The caller owns and must dispose the stream.
+      return this.FileSystem.File.Open(absolutePath, FileMode.Open, FileAccess.Read);
     }    
+
+    /// <inheritdoc />
+    public bool DirectoryExists(string relativePath)
+    {
+      Assert.ArgumentNotNull(relativePath, nameof(relativePath));
+
+      return this.FileSystem.Directory.Exists(this.PathHelper.GetAbsoluteDirectoryPath(this.RootFolder, relativePath));
+    }
+
+    /// <summary>
+    /// Lists the directories directly under the given one that the filter keeps, as paths relative
+    /// to RootFolder.
+    /// </summary>
+    public virtual IReadOnlyCollection<string> GetDirectories(string relativeDirPath)
+    {
+      Assert.ArgumentNotNull(relativeDirPath, nameof(relativeDirPath));
+
+      var directoryPath = this.PathHelper.GetAbsoluteDirectoryPath(this.RootFolder, relativeDirPath);
+      return this.FileSystem.Directory.GetDirectories(directoryPath)
+        .Where(d => !this.Filter.IsDirectoryIgnored(d))
+        .Select(d => this.PathHelper.GetRelativeDirectoryPath(this.RootFolder, d))
+        .ToArray();
+    }
+
+    /// <summary>
+    /// Lists the files directly in the given directory that match the pattern and that the filter
+    /// keeps, as paths relative to RootFolder.
+    /// </summary>
+    public virtual IReadOnlyCollection<string> GetFiles(string relativeDirPath, string searchPattern)
+    {
+      Assert.ArgumentNotNull(relativeDirPath, nameof(relativeDirPath));
+      Assert.ArgumentNotNull(searchPattern, nameof(searchPattern));
+
+      var directoryPath = this.PathHelper.GetAbsoluteDirectoryPath(this.RootFolder, relativeDirPath);
+      return this.FileSystem.Directory.GetFiles(directoryPath, searchPattern)
+        .Where(f => !this.Filter.IsFileIgnored(f))
+        .Select(f => this.PathHelper.GetRelativeFilePath(this.RootFolder, f))
+        .ToArray();
+    }
 
     /// <inheritdoc />
     public virtual void WriteFile(string relativePath, Stream sourceStream)
@@ -185,7 +224,7 @@ namespace Sitecore.ExpressMigration.Core.Files
       
       // FileMode.Create truncates an existing file, so a write always replaces the whole previous
       // content.
-      return new FileStream(absolutePath, FileMode.Create, FileAccess.Write);
+      return this.FileSystem.File.Open(absolutePath, FileMode.Create, FileAccess.Write);
     }
 
     /// <summary>

@@ -42,8 +42,8 @@ namespace Sitecore.ExpressMigration.Core.InstanceConfigurationDifference
             // Only keys are intersected here. Values are compared afterwards for the keys both
             // sides share.
             var comparisonResult = intersectionComparer.CompareCollections(
-                source: sourceAttributes.Select(a => a.Key), 
-                comparison: comparisonAttributes.Select(a => a.Key));
+                left: sourceAttributes.Select(a => a.Key), 
+                right: comparisonAttributes.Select(a => a.Key));
 
             var result = new List<AttributeChange>();
             result.AddRange(comparisonResult.LeftOnly.Select(a => new AttributeChange(a, GetAttributeValue(a, sourceAttributes), AttributeChangeType.Added)));

@@ -218,7 +218,7 @@ namespace Sitecore.ExpressMigration.Core.Plugin
                 reportDataAppender.AddResultsData(
                     plugin.Title,
                     LocalizationService.TranslateByKey(statusKey),
-                    wrapper.Failed ? ReportEntryKind.Failure : ReportEntryKind.Success);
+                    wrapper.Failed ? ReportEntryKind.Error : ReportEntryKind.Success);
 
                 IPluginPersistentStateEx state = PersistentStateFactory.CreateInMemory(plugin.Key, migration);
 

@@ -6,7 +6,7 @@ using Sitecore.ExpressMigration.Core.Migration.Disabler;
 using Sitecore.ExpressMigration.Core.Migration.Metadata;
 using Sitecore.ExpressMigration.Core.Pipelines.Population.PopulateItems;
 using Sitecore.ExpressMigration.Core.Pipelines.Population.PopulateLocations;
-using Sitecore.ExpressMigration.Core.Pipelines.PipelineRunners;
+using Sitecore.ExpressMigration.Core.Pipelines;
 using Sitecore.ExpressMigration.Core.Pipelines.PipelinesService;
 using Sitecore.ExpressMigration.Core.Plugin;
 using System.Diagnostics.CodeAnalysis;

@@ -2,7 +2,6 @@ using System;
 using System.IO.Abstractions;
 
 using Sitecore.ExpressMigration.Core.Configuration;
-using Sitecore.ExpressMigration.Core.Data.InstalledInstance;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.Globalization;
 using Sitecore.ExpressMigration.Core.Migration.Reporting;

@@ -1,7 +1,6 @@
 using Sitecore.ExpressMigration.Common;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.Extensions;
-using Sitecore.ExpressMigration.Wizard.Core;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

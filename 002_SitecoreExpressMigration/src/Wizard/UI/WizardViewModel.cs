@@ -1,7 +1,6 @@
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.Globalization;
 using Sitecore.ExpressMigration.Helpers;
-using Sitecore.ExpressMigration.Wizard.Core;
 using ReactiveUI;
 using System;
 using System.Reactive.Linq;
@@ -41,13 +40,13 @@ namespace Sitecore.ExpressMigration.Wizard.UI
       TabPanelEngine = new WizardTabPanelEngine(wizardCore.WizardSteps, groupManager);
 
       // Each button is enabled only while its availability is exactly Available.
-      MoveToNextStep = ReactiveCommand.CreateAsyncTask(
-        wizardCore.NextStepAvailabilityMut.Select(v => MoveAvailability.Available == v),
-        MoveToNextStepAsync);
+      MoveToNextStep = ReactiveCommand.CreateFromTask<object>(
+        MoveToNextStepAsync,
+        wizardCore.NextStepAvailabilityMut.Select(v => MoveAvailability.Available == v));
 
-      MoveToPreviousStep = ReactiveCommand.CreateAsyncTask(
-        wizardCore.PreviousStepAvailabilityMut.Select(v => MoveAvailability.Available == v),
-        MoveToPreviousStepAsync);
+      MoveToPreviousStep = ReactiveCommand.CreateFromTask<object>(
+        MoveToPreviousStepAsync,
+        wizardCore.PreviousStepAvailabilityMut.Select(v => MoveAvailability.Available == v));
 
       wizardCore.IsBusyMut.ToProperty(this, vm => vm.IsBusy, out isBusy);
       var activeStepMut = wizardCore.ActiveStepMut;

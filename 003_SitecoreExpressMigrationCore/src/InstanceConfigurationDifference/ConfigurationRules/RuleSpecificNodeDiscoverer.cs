@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.XPath;
@@ -55,9 +56,9 @@ namespace Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.Configu
             break;
           }
 
-          // Compared without regard to case, so a hint whose letter case was edited by hand still
-          // counts as present.
-          if (siblingNode.Value.EqualsOrdinalIgnoreCase(RoleSpecificElementHint))
+          // The injector writes its hint prefix before the text, so the hint is matched at the end
+          // of the comment, without regard to case.
+          if (siblingNode.Value.EndsWith(RoleSpecificElementHint, StringComparison.OrdinalIgnoreCase))
           {
             return true;
           }

@@ -4,7 +4,6 @@ using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.Files;
 using Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.ConfigurationRules.RuleCombinations;
 using Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.ContentInjection;
-using Sitecore.ExpressMigration.Core.Migration.Analyzing;
 using Sitecore.ExpressMigration.Core.Migration.Status;
 
 namespace Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.ConfigurationRules

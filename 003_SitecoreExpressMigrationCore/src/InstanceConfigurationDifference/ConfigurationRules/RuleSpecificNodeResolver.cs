@@ -108,7 +108,7 @@ namespace Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.Configu
         // Without the clone, every entry could point to one document in its final state, and each
         // later comparison would be made against the wrong step.
         result.Add((XmlDocument)doc.Clone());
-        analyzingStatusWriter.IncreaseAnalyzedCount(units: 1);
+        analyzingStatusWriter.IncreaseAnalyzedCount(1);
       };
 
       var definedRules = new ConfigurationRuleCombination(Enumerable.Empty<ConfigurationRuleValue>());
@@ -177,7 +177,7 @@ namespace Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.Configu
       {
         // Counted twice for each step, before and after the comparison, so progress moves by two
         // units per combined step against one per baseline step.
-        analyzingStatusWriter.IncreaseAnalyzedCount(units: 1);
+        analyzingStatusWriter.IncreaseAnalyzedCount(1);
         // Guards against the combination producing more append steps than the baseline had, which
         // would otherwise surface as an index error.
         Assert.IsTrue(pureSnapshots.Count > counter, "Expected to have same number of elements in both sequences, however failed. Please verify the input sequences.");
@@ -187,7 +187,7 @@ namespace Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.Configu
 
         result.UnionWith(differenceXPaths);
 
-        analyzingStatusWriter.IncreaseAnalyzedCount(units: 1);
+        analyzingStatusWriter.IncreaseAnalyzedCount(1);
       };
 
       configTracer.TraceConfigurationBuilding(definedRules, receiver);

@@ -2,7 +2,6 @@ using System.Xml;
 
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.Extensions;
-using Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.ElementContainers;
 
 namespace Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.DiffGenerator
 {

@@ -9,7 +9,7 @@ using Sitecore.ExpressMigration.Core.Extensions;
 using Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.ContentInjection;
 using Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.Helpers;
 
-using Container = Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.ElementContainers.IElementContainer;
+using Container = Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.IElementContainer;
 
 namespace Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.PatchGenerator
 {
@@ -172,7 +172,7 @@ namespace Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.PatchGe
                 switch (attributeChange.ChangeType)
                 {
                     case AttributeChangeType.Added:
-                    case AttributeChangeType.Changed:
+                    case AttributeChangeType.Modified:
                         var attributePatch = resultDocument.CreateElement(WellKnownConstants.DefaultPatchNamespacePrefix, "attribute", WellKnownConstants.PatchNamespace);
                         attributePatch.SetAttribute("name", attributeChange.LocalName);
                         attributePatch.SetAttribute("value", attributeChange.Value);

@@ -6,7 +6,6 @@ using System.Xml.XPath;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.Extensions;
 using Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.ContentInjection;
-using Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.ElementContainers;
 using Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.Helpers;
 
 namespace Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.PatchGenerator

@@ -18,6 +18,7 @@ namespace Sitecore.ExpressMigration.Core.LocalStorage.Migrations
 	{
 		public InstanceInfo ComparisonInstanceInfo { get; set; }
 		public SerializableDictionary<string, bool> DisabledMigrationsInfo { get; set; }
+		public InstanceInfo EtalonInstanceInfo { get; set; }
 		public long Id { get; set; }
 		public SerializableDictionary<string, SerializableDictionary<string, string>> MigrationRunnerStates { get; set; }
         public SerializableDictionary<string, ModulePersistentMigrationData> ModuleData { get; set; }
@@ -41,6 +42,7 @@ namespace Sitecore.ExpressMigration.Core.LocalStorage.Migrations
 			MigrationRunnerStates = new SerializableDictionary<string, SerializableDictionary<string, string>>();
 			PopulationStatus = new PopulationStatus();
 			ComparisonInstanceInfo = new InstanceInfo();
+			EtalonInstanceInfo = new InstanceInfo();
 			SourceInstanceInfo = new InstanceInfo();
 			TargetInstanceInfo = new InstanceInfo();
             ModuleData = new SerializableDictionary<string, ModulePersistentMigrationData>();

@@ -8,6 +8,8 @@ using System.Linq;
 
 namespace Sitecore.ExpressMigration.Core.LocalStorage.Sqlite
 {
+  using Migration = Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
   /// <summary>
   /// Keeps at most one serialized migration in its table.
   /// </summary>

@@ -45,6 +45,7 @@ namespace Sitecore.ExpressMigration.Core.LocalStorage.Sqlite
     public void DeleteAll()
     {
       // The table name is inserted into the SQL text directly and is never passed as a parameter.
+      // VACUUM takes a schema name, not a table, so it runs plain, on the whole database.
       this.DbQueryRunner.Execute($@"DELETE FROM {this.TableName}; VACUUM {this.TableName};");
     }
 

@@ -2,7 +2,7 @@ using Sitecore.ExpressMigration.Core.Configuration;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.LocalStorage.Migrations;
 using Sitecore.ExpressMigration.Core.Pipelines.Initialize.InitializeMigrationContext;
-using Sitecore.ExpressMigration.Core.Pipelines.PipelineRunners;
+using Sitecore.ExpressMigration.Core.Pipelines;
 using Sitecore.ExpressMigration.Core.Pipelines.PipelinesService;
 
 namespace Sitecore.ExpressMigration.Core.Migration.Context

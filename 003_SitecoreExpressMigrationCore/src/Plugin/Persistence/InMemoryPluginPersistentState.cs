@@ -3,6 +3,8 @@ using Sitecore.ExpressMigration.Core.LocalStorage.Migrations;
 
 namespace Sitecore.ExpressMigration.Core.Plugin.Persistence
 {
+    using Migration = Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
     /// <summary>
     /// Reads and writes module data directly on a given Migration object without persisting it;
     /// changes survive only as long as that object.

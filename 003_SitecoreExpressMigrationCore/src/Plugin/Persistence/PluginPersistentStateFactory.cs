@@ -5,6 +5,8 @@ using Sitecore.ExpressMigration.Core.LocalStorage.Migrations;
 
 namespace Sitecore.ExpressMigration.Core.Plugin.Persistence
 {
+    using Migration = Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
     /// <summary>
     /// Produces plugin states either detached (in memory on a supplied Migration) or backed by the
     /// migration storage.

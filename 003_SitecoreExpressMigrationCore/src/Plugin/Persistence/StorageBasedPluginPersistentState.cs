@@ -4,6 +4,8 @@ using Sitecore.ExpressMigration.Core.LocalStorage.Migrations;
 
 namespace Sitecore.ExpressMigration.Core.Plugin.Persistence
 {
+    using Migration = Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
     /// <summary>
     /// Reads from a cached Migration and writes through to the migration storage on every change.
     /// </summary>

@@ -25,7 +25,7 @@ namespace Sitecore.ExpressMigration.Core.Population.Persistence
         /// <summary>
         /// Any state other than NotStarted, including Error, counts as already run.
         /// </summary>
-        public bool WasAlreadyRun => this.PopulationStatus.State != PopulationState.NotStarted;
+        public bool WasAlreadyRun => this.PopulationStatus.State != PopulationState.None;
 
         protected LocalStorage.Migrations.Migration Migration { get; set; }
 

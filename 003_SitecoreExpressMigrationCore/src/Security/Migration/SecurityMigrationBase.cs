@@ -1,7 +1,7 @@
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.Migration.Status;
 using Sitecore.ExpressMigration.Core.Pipelines.Migration.ProcessSecurityEntities;
-using Sitecore.ExpressMigration.Core.Pipelines.PipelineRunners;
+using Sitecore.ExpressMigration.Core.Pipelines;
 using Sitecore.ExpressMigration.Core.Pipelines.PipelinesService;
 using System.Collections.Generic;
 

@@ -58,20 +58,18 @@ namespace Sitecore.ExpressMigration.Pipelines.WizardSteps.CreateInputParameters
                 this.LocalizationService.TranslateByKey(args.TranslationKeyCoreDbConnectionStringInput),
                 instInfo.CoreConnectionString,
                 (value, migration) => migration.EtalonInstanceInfo.CoreConnectionString = value,
-                new SqlConnectionStringValidator(isValidationRequired: true));
+                new SqlConnectionStringValidator(required: true));
 
             StringInputParameterRequest masterDbConStr = new StringInputParameterRequest(
                 this.LocalizationService.TranslateByKey(args.TranslationKeyMasterDbConnectionStringInput),
                 instInfo.MasterConnectionString,
                 (value, migration) => migration.EtalonInstanceInfo.MasterConnectionString = value,
-                new SqlConnectionStringValidator(isValidationRequired: true));
+                new SqlConnectionStringValidator(required: true));
 
-            // The order of the arguments sets the order of the inputs inside the group.
+            // The order of the array sets the order of the inputs inside the group.
             GroupParametersRequest group = new GroupParametersRequest(
                 this.LocalizationService.TranslateByKey("Wizard_Steps_StartSpecifyParameters_Input_Caption_EtalonInstance"),
-                webFolder,
-                coreDbConStr,
-                masterDbConStr);
+                new IUserInputRequest[] { webFolder, coreDbConStr, masterDbConStr });
 
             // Adds to the list rather than replacing it, so groups from other processors are kept.
             args.Result.Add(group);

@@ -26,10 +26,10 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Migration
             Assert.ArgumentNotNull(manager, nameof(manager));
             Assert.ArgumentNotNull(intervalRefresherFactory, nameof(intervalRefresherFactory));
 
-            // Filtered once, at construction: a task that becomes Ready later stays listed, and
-            // one already Ready is never added.
+            // Filtered once, at construction: a task that becomes Disabled later stays listed, and
+            // one already Disabled is never added.
             MigrationRunnerInfos = manager.GetMigrationRunnerInfo()
-                .Where(info => info.StatusTracker.Status != MigrationRunnerStatus.Ready)
+                .Where(info => info.StatusTracker.Status != MigrationRunnerStatus.Disabled)
                 .Select(info => new MigrationRunnerStatusModel(info.Title, info.StatusTracker))
                 .ToList();
 

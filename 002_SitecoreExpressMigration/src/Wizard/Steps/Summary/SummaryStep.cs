@@ -69,15 +69,15 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Summary
     {
       switch (migrationResult)
       {
-        case MigrationResult.Success:
+        case MigrationResult.Done:
           return SummaryMessageKind.Success;
 
-        case MigrationResult.SuccessWithWarnings:
+        case MigrationResult.DoneWithWarnings:
           return SummaryMessageKind.SuccessWithWarnings;
 
         case MigrationResult.Failed:
           return SummaryMessageKind.Failed;
-        case MigrationResult.Aborted:
+        case MigrationResult.Cancelled:
           return SummaryMessageKind.Aborted;
 
         default:

@@ -16,8 +16,8 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Summary
 
     public SummaryStepViewModel(SummaryMessageKind summaryMessageKind)
     {
-      // Unknown is rejected, so the view always shows one of the defined outcomes.
-      Assert.ArgumentCondition(summaryMessageKind != SummaryMessageKind.Unknown, "summaryMessageKind", "Undefined message kind.");
+      // Undefined is rejected, so the view always shows one of the defined outcomes.
+      Assert.ArgumentCondition(summaryMessageKind != SummaryMessageKind.Undefined, "summaryMessageKind", "Undefined message kind.");
 
       this.ShowReportCommand = CommandFactory.MakeSimple(() =>
       {

@@ -29,6 +29,13 @@ namespace Sitecore.ExpressMigration.Core.Data.Instance.Versioning
     {
     }
 
+    /// <summary>
+    /// Copies the parts of a version, keeping whether it had a patch.
+    /// </summary>
+    protected SitecoreVersion(SitecoreVersion version) : this(version.Major, version.Minor, version.patch, version.Revision)
+    {
+    }
+
     private SitecoreVersion(int major, int minor, int? patch, int revision)
     {
       Assert.ArgumentCondition(major > -1, nameof(major), "Should be greater or equal zero.");

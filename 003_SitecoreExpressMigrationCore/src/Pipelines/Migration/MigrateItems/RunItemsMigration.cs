@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Sitecore.ExpressMigration.Core.Collections;
 using Sitecore.ExpressMigration.Core.Configuration;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.LocalStorage;

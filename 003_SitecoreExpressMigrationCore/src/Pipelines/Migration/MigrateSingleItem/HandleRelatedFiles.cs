@@ -124,7 +124,7 @@ namespace Sitecore.ExpressMigration.Core.Pipelines.Migration.MigrateSingleItem
 
             // Only untouched operations for new or modified files are queued; operations already
             // in another state are left alone.
-            if (relatedOperation != null && relatedOperation.State == OperationState.None)
+            if (relatedOperation != null && relatedOperation.State == OperationState.Unprocessed)
             {
                 if (relatedOperation.ModificationState == ModificationState.New ||
                     relatedOperation.ModificationState == ModificationState.Modified)

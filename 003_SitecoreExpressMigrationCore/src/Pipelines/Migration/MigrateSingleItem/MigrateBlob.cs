@@ -4,6 +4,7 @@ namespace Sitecore.ExpressMigration.Core.Pipelines.Migration.MigrateSingleItem
     using System.Threading;
     using Configuration;
     using Data;
+    using Data.Items;
     using Database;
     using Diagnostics;
     using Extensions;

@@ -56,9 +56,9 @@ namespace Sitecore.ExpressMigration.Core.Pipelines.Migration.ProcessSecurityEnti
         /// <param name="args">The arguments.</param>
         public virtual void Process(ProcessSecurityEntitiesArgs args)
         {
-            // Only Modify bulks are filtered; bulks of any other operation kind pass through
+            // Only bulks that write rows (Add, Update) are filtered; Delete bulks pass through
             // unchanged.
-            if (args.Operation != SecurityBulkOperationKind.Modify)
+            if (args.Operation == SecurityBulkOperationKind.Delete)
             {
                 return;
             }

@@ -41,8 +41,8 @@ namespace Sitecore.ExpressMigration.Core.Pipelines.Population.PopulateSingleFile
 
     private OperationState GetOperationState(ModificationState modificationState)
     {
-      // Only new files start as Unprocessed; modified, deleted and equal files start as Excluded.
-      OperationState opState = modificationState == ModificationState.New ? OperationState.Unprocessed : OperationState.Excluded;
+      // Only new files start as Unprocessed; modified, deleted and equal files start as Ignored.
+      OperationState opState = modificationState == ModificationState.New ? OperationState.Unprocessed : OperationState.Ignored;
 
       return opState;
     }

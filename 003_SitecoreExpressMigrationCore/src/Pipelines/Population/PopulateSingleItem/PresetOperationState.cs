@@ -8,7 +8,7 @@ using System.Linq;
 namespace Sitecore.ExpressMigration.Core.Pipelines.Population.PopulateSingleItem
 {
   /// <summary>
-  /// Decides whether a change starts as Unprocessed or Excluded, based on root items registered per
+  /// Decides whether a change starts as Unprocessed or Ignored, based on root items registered per
   /// database.
   /// </summary>
   public class PresetOperationState : IPipelineProcessor<PopulateSingleItemArgs>
@@ -27,7 +27,7 @@ namespace Sitecore.ExpressMigration.Core.Pipelines.Population.PopulateSingleItem
     {
       Assert.ArgumentNotNull(args, "args");
 
-      args.ItemOperationState = ShouldBeQueued(args) ? OperationState.Unprocessed : OperationState.Excluded;
+      args.ItemOperationState = ShouldBeQueued(args) ? OperationState.Unprocessed : OperationState.Ignored;
     }
 
     /// <summary>

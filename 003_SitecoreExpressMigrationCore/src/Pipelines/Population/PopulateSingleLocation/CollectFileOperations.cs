@@ -7,7 +7,6 @@ namespace Sitecore.ExpressMigration.Core.Pipelines.Population.PopulateSingleLoca
   using Sitecore.ExpressMigration.Core.Data;
   using Sitecore.ExpressMigration.Core.Diagnostics;
   using Sitecore.ExpressMigration.Core.Files;
-  using Sitecore.ExpressMigration.Core.FileOperations;
   using Sitecore.ExpressMigration.Core.Helpers;
   using Sitecore.ExpressMigration.Core.Pipelines.Population.PopulateSingleFile;
   using Sitecore.ExpressMigration.Core.Pipelines.PipelinesService;

@@ -7,8 +7,6 @@ using Sitecore.ExpressMigration.Core.Globalization;
 using Sitecore.ExpressMigration.Core.LocalStorage;
 using Sitecore.ExpressMigration.Core.Migration.Disabler;
 using Sitecore.ExpressMigration.Core.Migration.Metadata;
-using Sitecore.ExpressMigration.Core.SitecoreSupport.PhysicalFiles;
-using Sitecore.ExpressMigration.Wizard.Controllers.Interfaces;
 using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common;
 using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.Selection;
 
@@ -125,7 +123,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.SelectFiles
     {
       // Moving backward leaves the selection steps entirely. Every selection context is disposed,
       // which flushes changes, and then cleared, so the next entry rebuilds views from storage.
-      if (moveKind == WizardMoveKind.MovingBackward && StepsContext.SelectionAllStepsContext != null)
+      if (moveKind == WizardMoveKind.BackwardMove && StepsContext.SelectionAllStepsContext != null)
       {
         await StepsContext.SelectionAllStepsContext.DisposeAsync();
         StepsContext.SelectionAllStepsContext = null;
@@ -151,7 +149,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.SelectFiles
           {
             // Reading every operation and resolving directories can be heavy, so it runs off the
             // UI thread.
-            var allOperations = FileOperationsStorage.GetAllLazy(QueryConcurrencyMode.EntireArchivePerThread);
+            var allOperations = FileOperationsStorage.GetAllLazy(QueryConcurrencyMode.Exclusive);
             return DirectoryOperationsResolver.GetFileAndDirectoryOperations(allOperations, locationInfo);
           });
 

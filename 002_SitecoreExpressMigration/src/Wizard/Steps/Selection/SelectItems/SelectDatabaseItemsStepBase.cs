@@ -6,7 +6,6 @@ using Sitecore.ExpressMigration.Core.LocalStorage.Operations;
 using Sitecore.ExpressMigration.Core.Migration.Disabler;
 using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common;
 using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.Selection;
-using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.StepUI;
 using Sitecore.ExpressMigration.Wizard.Steps.Selection.SelectItems.Common;
 using Sitecore.ExpressMigration.Wizard.Steps.Selection.SelectItems.Common.StepUI;
 
@@ -95,7 +94,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.SelectItems {
       // GetAllLazy is run on the thread pool; the returned sequence is handed to the factory for
       // tree initialization.
       IEnumerable<ItemOperation> itemOperations = await Task.Run(() =>
-        ItemOperationsStorage.GetAllLazy(DatabaseName, QueryConcurrencyMode.Default));
+        ItemOperationsStorage.GetAllLazy(DatabaseName, QueryConcurrencyMode.Exclusive));
 
       var result = await DataSourceFactory.CreateDataSourceAsync(itemOperations);
       return result;

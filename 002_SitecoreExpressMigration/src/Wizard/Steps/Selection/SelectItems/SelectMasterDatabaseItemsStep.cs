@@ -8,7 +8,6 @@ using Sitecore.ExpressMigration.Core.Migration.Disabler;
 using Sitecore.ExpressMigration.Core.Migration.Metadata;
 using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common;
 using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.Selection;
-using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.StepUI;
 using Sitecore.ExpressMigration.Wizard.Steps.Selection.SelectItems.Common;
 using Sitecore.ExpressMigration.Wizard.Steps.Selection.SelectItems.Common.StepUI;
 

@@ -8,7 +8,7 @@ using Sitecore.ExpressMigration.Core.Globalization;
 using Sitecore.ExpressMigration.Core.Pipelines.PipelinesService;
 using Sitecore.ExpressMigration.Pipelines;
 using Sitecore.ExpressMigration.Pipelines.WizardSteps.GetAdditionalParameterWarnings;
-using Sitecore.ExpressMigration.Wizard.Steps.Start.Population.State.Persistence;
+using Sitecore.ExpressMigration.Core.Population.Persistence;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Start.AdditionalParameters
 {
@@ -86,7 +86,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.AdditionalParameters
         [CanBeNull]
         private IAdditionalParametersManager ParametersManager { get; set; }
 
-        public override async Task OnBeforeStepEnterAsync(WizardMoveKind moveKind)
+        public override async Task<WizardStepEnterResult> OnBeforeStepEnterAsync(WizardMoveKind moveKind)
         {
             // The manager is created off the UI thread and stored only after the await. It stays
             // null until the step is entered and again after cleanup.
@@ -95,6 +95,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.AdditionalParameters
 
             var parameters = parametersMan.AdditionalParameters;
             View.Value = UIBuilder.Create(parameters);
+            return WizardStepEnterResult.EnterStep;
         }
 
         public override async Task<bool> OnStepLeavingAsync(WizardMoveKind moveKind)
@@ -110,7 +111,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.AdditionalParameters
             // At least one option must stay selected. Returning false keeps the user on this step.
             if (!parametersMan.AdditionalParameters.Any(p => p.IsSelectedMut.Value))
             {
-                this.WizardCore.UserInteraction.ShowErrorPopup(Title, localizationService.TranslateByKey("Wizard_Steps_AdditionalParams_Warnings_NoOptionSelected"), userCanDisableWizard: true);
+                this.WizardController.UserInteraction.ShowErrorPopup(Title, localizationService.TranslateByKey("Wizard_Steps_AdditionalParams_Warnings_NoOptionSelected"), userCanDisableWizard: true);
                 return false;
             }
 
@@ -122,7 +123,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.AdditionalParameters
             string message = await GetConfirmationMessageAsync(needRepopulation, parametersMan.AdditionalParameters);
             if (message != null)
             {
-                var confirmed = WizardCore.UserInteraction.Confirm(Title, message);
+                var confirmed = WizardController.UserInteraction.Confirm(Title, message);
                 // Confirm returns a nullable bool, and null is treated as a failure, not as
                 // cancel.
                 Assert.IsTrue(confirmed.HasValue, "Confirmation could not return null value.");

@@ -19,7 +19,6 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.ModuleParameters
   using ModuleConfiguration;
   using Pipelines;
   using Pipelines.WizardSteps.CreateModuleParameters;
-  using Common.UserDataRequesting.Control;
 
   /// <summary>
   /// Wizard step where the user sets parameters for enabled modules that need configuration. It

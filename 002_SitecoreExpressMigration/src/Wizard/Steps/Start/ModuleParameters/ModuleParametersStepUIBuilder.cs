@@ -2,7 +2,6 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.ModuleParameters
 {
   using System.Diagnostics.CodeAnalysis;
   using System.Windows.Controls;
-  using Common.UserDataRequesting.Control;
   using Common.UserDataRequesting.Requests;
 
   /// <summary>

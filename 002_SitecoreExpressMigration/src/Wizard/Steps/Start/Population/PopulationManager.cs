@@ -137,11 +137,11 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population
 			}
 
 			this.NotifyPopulationStepPhase("Core database", true);
-			// The source providers come first and the reference (Etalon) providers second. The
+			// The source providers come first and the reference (Comparison) providers second. The
 			// Core operations are written to the same item storage as the Master ones.
 			var coreDbPopulateItemsArgs = new PopulateItemsArgs(
 				migrationContext.Source.ItemInfoProviders.Core,
-				migrationContext.Etalon.ItemInfoProviders.Core,
+				migrationContext.Comparison.ItemInfoProviders.Core,
 				this.ItemOperationsStorage,
 				statusTracker);
 
@@ -166,7 +166,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population
 			// to the file storage, kept apart from the item operations.
 			var filesPopulateLocationsArgs = new PopulateLocationsArgs(
 				migrationContext.Source.Locations,
-				migrationContext.Etalon.Locations,
+				migrationContext.Comparison.Locations,
 				this.FileOperationsStorage,
 				statusTracker);
 
@@ -191,7 +191,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population
 			// alongside the Core ones.
 			var masterDbPopulateItemsArgs = new PopulateItemsArgs(
 				migrationContext.Source.ItemInfoProviders.Master,
-				migrationContext.Etalon.ItemInfoProviders.Master,
+				migrationContext.Comparison.ItemInfoProviders.Master,
 				this.ItemOperationsStorage,
 				statusTracker);
 

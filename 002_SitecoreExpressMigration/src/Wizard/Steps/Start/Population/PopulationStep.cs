@@ -66,7 +66,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population
 
     private IBackgroundMigrationStorage MigrationStorage { get; }
 
-    private IPopulationManager PopulationManager { get; }
+    private Core.Population.IPopulationManager PopulationManager { get; }
 
     private IPopulationStateManager PopulationStateManager { get; set; }
 
@@ -82,7 +82,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population
 
     public PopulationStep(string groupKey,
       IPopulationStepUIBuilder uiBuilder,
-      IPopulationManager populationManager,
+      Core.Population.IPopulationManager populationManager,
       IPopulationStateManagerFactory populationStateManagerFactory,
       IPopulationStatusTrackerFactory populationStatusTrackerFactory,
       IBackgroundMigrationStorage migrationStorage,
@@ -112,7 +112,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population
       this.syncContextRunner = new CurrentContextRunner();
     }
 
-    public PopulationStep(string groupKey, IPopulationManager populationManager)
+    public PopulationStep(string groupKey, Core.Population.IPopulationManager populationManager)
       : this(groupKey, new PopulationStepUIBuilder(), populationManager, new PopulationStateManagerFactory(), new PopulationStatusTrackerFactory(), new BackgroundMigrationStorage(), new MigrationContextBuilder(), ServiceLocator.LocalizationService, ServiceLocator.Logger)
     {
     }
@@ -125,7 +125,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population
       {
         var migrationContext = this.StepsContext.MigrationContext;
         Assert.IsNotNull(migrationContext, $"{nameof(migrationContext)} != null");
-        var migrationContextSource = new FixedPopulationMigrationContextSource(migrationContext);
+        var migrationContextSource = new Core.Population.FixedPopulationMigrationContextSource(migrationContext);
 
         // Started without awaiting, so entering the step finishes while population runs;
         // RunPopulationAsync handles its own errors.
@@ -177,7 +177,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population
 
     private void DoPopulationInBackground(bool cleanupRequired,
       IPopulationStatusTracker populationStatusTracker,
-      IPopulationMigrationContextSource migrationContextSource)
+      Core.Population.IPopulationMigrationContextSource migrationContextSource)
     {
       if (cleanupRequired)
       {
@@ -195,12 +195,12 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population
     private async Task OnRePopulationTriggeredAsync(object sender, EventArgs e)
     {
       var migration = await this.MigrationStorage.GetAsync();
-      var migrationContextSource = new TransientPopulationMigrationContextSource(this.MigrationContextBuilder, migration);
+      var migrationContextSource = new Core.Population.TransientPopulationMigrationContextSource(this.MigrationContextBuilder, migration);
 
       await this.RunPopulationAsync(false, migrationContextSource);
     }
 
-    private async Task RunPopulationAsync(bool moveToNextStepAutomatically, IPopulationMigrationContextSource migrationContextSource)
+    private async Task RunPopulationAsync(bool moveToNextStepAutomatically, Core.Population.IPopulationMigrationContextSource migrationContextSource)
     {
       var populationSucceeded = false;
       // Taken into a local so the whole run uses one manager even if the step is cleaned up

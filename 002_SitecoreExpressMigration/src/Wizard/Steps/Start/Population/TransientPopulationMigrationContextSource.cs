@@ -6,6 +6,8 @@ using Sitecore.ExpressMigration.Core.Migration.Context;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population
 {
+	using Migration = global::Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
 	/// <summary>
 	/// Represents a on-the-fly-created migration context containing the settings related to a particular migration.
 	/// </summary>

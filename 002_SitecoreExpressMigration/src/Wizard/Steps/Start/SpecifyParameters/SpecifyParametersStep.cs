@@ -11,6 +11,8 @@ using Sitecore.ExpressMigration.Wizard.Steps.Common;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters
 {
+  using Migration = global::Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
   [UsedImplicitly]
   public class SpecifyParametersStep : WizardStepBase
   {
@@ -84,15 +86,16 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters
     [CanBeNull]
     private ISpecifyParametersStepUIController UIController { get; set; }
 
-    public override async Task OnBeforeStepEnterAsync(WizardMoveKind moveKind)
+    public override async Task<WizardStepEnterResult> OnBeforeStepEnterAsync(WizardMoveKind moveKind)
     {
       // With no saved settings, an empty entity is used instead, so the form always opens with a
       // non-null Migration.
       Migration migration = await this.MigrationStorage.GetAsync() ?? Migration.CreateEmptyEntity();
 
-      var ui = await this.UIBuilder.CreateUIAsync(migration, this.WizardCore.UserInteraction, this.Caption);
+      var ui = await this.UIBuilder.CreateUIAsync(migration, this.WizardController.UserInteraction, this.Caption);
       this.UIController = ui.UIController;
       this.View.Value = ui.View;
+      return WizardStepEnterResult.EnterStep;
     }
 
     public override async Task<bool> OnStepLeavingAsync(WizardMoveKind moveKind)
@@ -127,7 +130,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters
       {
         this.logger.ErrorTagged(LogTag, "Unable to create MigrationContext based on entered values.", e);
         // The exception goes only to the log; the user sees a generic localized message.
-        this.WizardCore.UserInteraction.ShowErrorPopup(this.Title, this.localizationService.TranslateByKey("Wizard_Steps_StartSpecifyParameters_UnableToCreateMigrationContext"), true);
+        this.WizardController.UserInteraction.ShowErrorPopup(this.Title, this.localizationService.TranslateByKey("Wizard_Steps_StartSpecifyParameters_UnableToCreateMigrationContext"), true);
         return false;
       }
 

@@ -5,6 +5,8 @@ using Sitecore.ExpressMigration.Wizard.Steps.Common;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters
 {
+  using Migration = global::Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
   /// <summary>
   /// Builds the parameter view model, initializes it, and only then wraps it with its view.
   /// </summary>

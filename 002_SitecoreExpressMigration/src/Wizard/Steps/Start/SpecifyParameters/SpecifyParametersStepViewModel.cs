@@ -9,6 +9,8 @@ using Sitecore.ExpressMigration.Core.LocalStorage.Migrations;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters
 {
+  using Migration = global::Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
   /// <summary>
   /// Checks input in a fixed order: per-parameter validation, then post-validation, then writing
   /// the values into the Migration. Each stage runs only if the previous one passed.

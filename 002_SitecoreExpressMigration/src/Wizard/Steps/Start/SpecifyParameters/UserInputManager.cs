@@ -13,6 +13,8 @@ using Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters.Validation;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters
 {
+  using Migration = global::Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
   public class UserInputManager : IUserInputManager
   {
     public UserInputManager([NotNull] Migration migration)

@@ -96,6 +96,20 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Common.UserDataRequesting.Reque
     }
 
     /// <summary>
+    /// Lets the value type be inferred from an untyped lambda; the chain goes on with the request
+    /// interface.
+    /// </summary>
+    public static IRequestWithValue<TValue> SaveValueTo<TValue>(this IRequestWithValue<TValue> request, Action<TValue> assignAction)
+    {
+      return request.SaveValueTo<IRequestWithValue<TValue>, TValue>(assignAction);
+    }
+
+    public static BoolRequest SaveValueTo(this BoolRequest request, Action<bool> assignAction)
+    {
+      return request.SaveValueTo<BoolRequest, bool>(assignAction);
+    }
+
+    /// <summary>
     /// Captures the request into a local inside a fluent chain without breaking the chain.
     /// </summary>
     public static TReq ToVar<TReq>(this TReq request, out TReq var) where TReq : IUserDataRequest

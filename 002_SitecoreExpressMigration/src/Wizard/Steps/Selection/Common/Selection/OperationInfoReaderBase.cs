@@ -1,13 +1,11 @@
 using Sitecore.ExpressMigration.Core.Data;
 using Sitecore.ExpressMigration.Core.Globalization;
-using Sitecore.ExpressMigration.Core.LocalStorage.Items;
 using Sitecore.ExpressMigration.Core.LocalStorage.Operations;
 using Sitecore.ExpressMigration.Core.Diagnostics;
+using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeControl;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.Selection
 {
-  using Data;
-
   /// <summary>
   /// Turns stored modification and operation states into selection protection and tree modification
   /// markers.
@@ -39,22 +37,22 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.Selection
 
     public OperationState GetOperationState(bool isSelected)
     {
-      return isSelected ? OperationState.Selected : OperationState.NotSelected;
+      return isSelected ? OperationState.Queued : OperationState.Ignored;
     }
 
     protected bool IsStateDirty(OperationState state)
     {
-      return state == OperationState.Dirty;
+      return state == OperationState.Unprocessed;
     }
 
     protected bool IsStateSelected(OperationState state)
     {
-      // A Dirty entry also counts as selected.
-      return state == OperationState.Selected || state == OperationState.Dirty;
+      // An Unprocessed (preselected, dirty) entry also counts as selected.
+      return state == OperationState.Queued || state == OperationState.Unprocessed;
     }
 
     /// <summary>
-    /// Order matters: Ignored wins over NotModified, which wins over Migrated, so each entry gets
+    /// Order matters: Skipped wins over Equal, which wins over Done (migrated), so each entry gets
     /// exactly one explanation; anything else is ReadWrite.
     /// </summary>
     protected SelectionProtectionState ResolveSelectionProtectionState(
@@ -62,18 +60,18 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.Selection
         OperationState operationState,
         string ignoreReason)
     {
-      if (modificationState == ModificationState.Ignored)
+      if (modificationState == ModificationState.Skipped)
       {
-        // For Ignored entries the explanation is the ignore reason given by the caller.
+        // For Skipped entries the explanation is the ignore reason given by the caller.
         return new SelectionProtectionState(SelectionProtection.Readonly, ignoreReason);
       }
 
-      if (modificationState == ModificationState.NotModified)
+      if (modificationState == ModificationState.Equal)
       {
         return new SelectionProtectionState(SelectionProtection.Readonly, WasNotModifiedText);
       }
 
-      if (operationState == OperationState.Migrated)
+      if (operationState == OperationState.Done)
       {
         return new SelectionProtectionState(SelectionProtection.Readonly, AlreadyMigratedText);
       }
@@ -94,8 +92,8 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.Selection
         case ModificationState.Modified:
           return SelectionTreeNodeModification.Modified;
 
-        // Unknown, Ignored and any other unlisted state are shown as NotModified.
-        case ModificationState.NotModified:
+        // Unknown, Skipped and any other unlisted state are shown as NotModified.
+        case ModificationState.Equal:
         default:
           return SelectionTreeNodeModification.NotModified;
       }

@@ -8,6 +8,7 @@ using System.Windows.Media;
 using Sitecore.ExpressMigration.Common.Automation;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Helpers;
+using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeControl.Automation;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeControl
 {

@@ -170,7 +170,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.TreeDataManage
         // A duplicate key throws here, after the visitor has already seen it.
         keyToInternalId.Add(key, operationIndex);
 
-        var correlationRecord = ValueTuple.Make(OperationInfoReader.GetParentKey(operation), operationIndex);
+        var correlationRecord = ValueTuple.Create(OperationInfoReader.GetParentKey(operation), operationIndex);
         keyParentKeyToInternalId.Add(correlationRecord);
       }
 
@@ -197,7 +197,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.TreeDataManage
           var correlationRecord = keyParentKeyToInternalId[index];
           var entryId = correlationRecord.Item2;
           var sortingString = GetSortingKey(entryId, fetchedContents);
-          sortedBatch.Add(ValueTuple.Make(entryId, sortingString));
+          sortedBatch.Add(ValueTuple.Create(entryId, sortingString));
 
           index += 1;
           fetchedContents[entryId].ParentItemIndex = referenceParentId;

@@ -1,5 +1,4 @@
 using Sitecore.ExpressMigration.Core.Data;
-using Sitecore.ExpressMigration.Core.LocalStorage.Items;
 using Sitecore.ExpressMigration.Core.LocalStorage.Operations;
 using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeControl;
 using Sitecore.ExpressMigration.Core.Diagnostics;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Sitecore.ExpressMigration.Core.Data;
 using Sitecore.ExpressMigration.Core.Diagnostics;
-using Sitecore.ExpressMigration.Core.LocalStorage.Items;
+using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeControl;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.TreeDataManagement
 {
@@ -28,13 +28,13 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.TreeDataManage
 
     /// <summary>
     /// Walks upward one tree level per pass, starting from all entries whose modification is not
-    /// Unknown.
+    /// NotModified.
     /// </summary>
     private void ArrangeSubtreeModified()
     {
       IEnumerable<StorageKey> keys = Storage.GetAllStorageKeys();
       List<StorageKey> queue = keys.Where(
-          key => Storage.GetModification(key) != ModificationState.Unknown
+          key => Storage.GetModification(key) != SelectionTreeNodeModification.NotModified
           ).ToList();
 
       while (queue.Count > 0)

@@ -1,11 +1,9 @@
 using Sitecore.ExpressMigration.Core.Data;
-using Sitecore.ExpressMigration.Core.LocalStorage.Items;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.TreeDataManagement
 {
   using System.Collections.Generic;
-  using Data;
 
   /// <summary>
   /// Keeps item selection and the parents' subtree selection in step within the storage.
@@ -139,7 +137,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.TreeDataManage
     {
       if (childKeys.Count == 0)
       {
-        return TriState.Unchecked;
+        return TriState.False;
       }
 
       // NOTE: intentionally not initializing with default value
@@ -160,7 +158,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.TreeDataManage
           else if (subtreeSelection != childSubtreeSelection)
           {
             // mixed selection found. set to mixed and don't analyze more
-            subtreeSelection = TriState.Mixed;
+            subtreeSelection = TriState.Indetermined;
             break;
           }
         }
@@ -171,7 +169,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.TreeDataManage
         {
           // protected items should not participate in selection analysis
           bool isItemSelected = Storage.GetIsSelected(childKey);
-          TriState itemSelection = isItemSelected ? TriState.Checked : TriState.Unchecked;
+          TriState itemSelection = isItemSelected ? TriState.True : TriState.False;
           if (!subtreeSelection.HasValue)
           {
             // ensure default value
@@ -180,7 +178,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.TreeDataManage
           else if (subtreeSelection != itemSelection)
           {
             // mixed selection found. set to mixed and don't analyze more
-            subtreeSelection = TriState.Mixed;
+            subtreeSelection = TriState.Indetermined;
             break;
           }
         }
@@ -189,7 +187,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.TreeDataManage
       if (!subtreeSelection.HasValue)
       {
         // this means that all items are in NoAccess mode
-        return TriState.Unchecked;
+        return TriState.False;
       }
 
       return subtreeSelection.Value;

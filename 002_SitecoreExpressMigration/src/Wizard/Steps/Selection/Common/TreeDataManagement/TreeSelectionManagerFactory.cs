@@ -2,7 +2,6 @@ using Sitecore.ExpressMigration.Core.Diagnostics;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.TreeDataManagement
 {
-  using Data;
 
   using Sitecore.ExpressMigration.Core.Data;
 

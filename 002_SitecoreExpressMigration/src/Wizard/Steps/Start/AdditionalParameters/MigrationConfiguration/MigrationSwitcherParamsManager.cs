@@ -24,7 +24,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.AdditionalParameters.Migr
 
       // With no stored migration, an empty entity is used so the list and Save still have a
       // record. It reaches storage only through Save.
-      var migration = migrationStorage.GetMigration() ?? Migration.CreateEmptyEntity();
+      var migration = migrationStorage.GetOrCreateMigration() ?? Migration.CreateEmptyEntity();
 
       this.Migration = migration;
       this.MigrationMetadataSource = migrationMetadataSource;

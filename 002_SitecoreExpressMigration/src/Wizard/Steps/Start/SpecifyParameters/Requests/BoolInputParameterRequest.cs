@@ -5,6 +5,8 @@ using Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters.Validation;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters.Requests
 {
+  using Migration = global::Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
   /// <summary>
   /// Yes/no request; the validator may be null, meaning any value is accepted.
   /// </summary>

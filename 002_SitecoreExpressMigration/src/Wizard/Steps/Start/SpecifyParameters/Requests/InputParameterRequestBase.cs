@@ -3,6 +3,8 @@ using Sitecore.ExpressMigration.Core.LocalStorage.Migrations;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters.Requests
 {
+  using Migration = global::Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
   /// <summary>
   /// Caption must be non-empty; subclasses write their own value into the migration.
   /// </summary>

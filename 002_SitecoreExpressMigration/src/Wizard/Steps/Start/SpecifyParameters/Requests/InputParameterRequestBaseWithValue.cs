@@ -11,6 +11,8 @@ using Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters.Validation;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters.Requests
 {
+  using Migration = global::Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
   /// <summary>
   /// Reports a single error for Value through INotifyDataErrorInfo, so WPF bindings can show it.
   /// </summary>
@@ -91,7 +93,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters.Request
     private void ResetValueError()
     {
       HasErrors = false;
-      EventsUtil.RaiseEvent(ErrorsChanged, this, new DataErrorsChangedEventArgs(nameof(Value)));
+      ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(nameof(Value)));
     }
 
     private void SetValueError([NotNull] string errorString)
@@ -100,7 +102,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters.Request
       // ErrorMessage is left stale when the error is cleared; GetErrors hides it by checking
       // HasErrors.
       ErrorMessage = errorString;
-      EventsUtil.RaiseEvent(ErrorsChanged, this, new DataErrorsChangedEventArgs(nameof(Value)));
+      ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(nameof(Value)));
     }
   }
 }

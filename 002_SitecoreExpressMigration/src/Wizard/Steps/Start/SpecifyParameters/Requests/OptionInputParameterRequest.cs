@@ -7,6 +7,8 @@ using Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters.Validation;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters.Requests
 {
+  using Migration = global::Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
   /// <summary>
   /// The chosen value is stored as object, so a validator has to cast it back to the option's type.
   /// </summary>

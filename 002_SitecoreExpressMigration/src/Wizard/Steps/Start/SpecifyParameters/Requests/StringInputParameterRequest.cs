@@ -5,6 +5,8 @@ using Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters.Validation;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Start.SpecifyParameters.Requests
 {
+  using Migration = global::Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
   /// <summary>
   /// Text request; both the default value and the validator may be null.
   /// </summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 using Sitecore.ExpressMigration.Common;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Wizard.Steps.Common.UserDataRequesting.Requests.Validation;
@@ -86,7 +87,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Common.UserDataRequesting.Reque
           return true;
         }
 
-        if (currentRequest.Behavior.VisibilityMut.Value != RequestVisibility.Visible)
+        if (currentRequest.Behavior.VisibilityMut.Value != Visibility.Visible)
         {
           return true;
         }

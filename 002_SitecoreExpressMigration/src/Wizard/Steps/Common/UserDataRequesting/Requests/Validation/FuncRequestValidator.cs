@@ -10,7 +10,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Common.UserDataRequesting.Reque
   /// Validator that checks a whole request with a caller-supplied predicate and reports a
   /// localizable error text.
   /// </summary>
-  public class FuncRequestValidator : IRequestValidator, ILocalizableEntity
+  public class FuncRequestValidator : IRequestValidator, ILocalizableEntity, IRequestVisitorAcceptor
   {
     public FuncRequestValidator(IRequestText errorTextSource, Predicate<IUserDataRequest> isValidPredicate)
     {

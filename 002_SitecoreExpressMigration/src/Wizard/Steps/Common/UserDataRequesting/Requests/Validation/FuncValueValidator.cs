@@ -9,7 +9,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Common.UserDataRequesting.Reque
   /// <summary>
   /// Validator that checks only the value of a request with a caller-supplied predicate.
   /// </summary>
-  public class FuncValueValidator<TValue> : ValueRequestValidatorBase<TValue>, ILocalizableEntity
+  public class FuncValueValidator<TValue> : ValueRequestValidatorBase<TValue>, ILocalizableEntity, IRequestVisitorAcceptor
   {
     public FuncValueValidator(
       IRequestText errorTextSource,

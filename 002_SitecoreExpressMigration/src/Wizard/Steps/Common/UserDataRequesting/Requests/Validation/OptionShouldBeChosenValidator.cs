@@ -11,7 +11,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Common.UserDataRequesting.Reque
   /// <summary>
   /// Fails when an option request still holds the default value, meaning no option has been chosen.
   /// </summary>
-  public class OptionShouldBeChosenValidator : IRequestValidator, ILocalizableEntity
+  public class OptionShouldBeChosenValidator : IRequestValidator, ILocalizableEntity, IRequestVisitorAcceptor
   {
     private const string LocalizationKey = "Wizard_UserDataRequesting_Validators_SelectAnyOption";
 

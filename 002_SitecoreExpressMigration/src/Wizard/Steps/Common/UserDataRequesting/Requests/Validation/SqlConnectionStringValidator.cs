@@ -13,7 +13,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Common.UserDataRequesting.Reque
   /// only when the request is not required.
   /// </summary>
   public class SqlConnectionStringValidator
-    : ValueRequestValidatorBase<string>, ILocalizableEntity, ILoggerConsumer
+    : ValueRequestValidatorBase<string>, ILocalizableEntity, ILoggerConsumer, IRequestVisitorAcceptor
   {
     private const string LogTag = "User input validation";
 

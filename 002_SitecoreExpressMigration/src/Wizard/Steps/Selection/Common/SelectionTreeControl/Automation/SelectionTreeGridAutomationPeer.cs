@@ -1,8 +1,6 @@
 using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using Sitecore.ExpressMigration.Core.Diagnostics;
-using Sitecore.ExpressMigration.UI.Common.WindowsControls.GridControl.Selection;
-using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeControl.Model;
 namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeControl.Automation
 {
     /// <summary>

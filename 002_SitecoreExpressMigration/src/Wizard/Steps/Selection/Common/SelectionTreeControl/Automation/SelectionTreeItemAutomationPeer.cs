@@ -1,6 +1,4 @@
 using System.Windows.Automation.Peers;
-using Sitecore.ExpressMigration.UI.Common.WindowsControls.GridControl.Selection;
-using Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeControl.Model;
 namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeControl.Automation
 {
     /// <summary>

@@ -19,7 +19,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeC
     }
 
     /// <summary>
-    /// Any value other than Failure or Success, including new enum members, is shown as not
+    /// Any value other than Failed or Migrated, including new enum members, is shown as not
     /// migrated. A null value fails the assertion rather than falling through to the default label.
     /// </summary>
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
@@ -29,10 +29,10 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeC
       var enumVal = (OperationResult) value;
       switch (enumVal)
       {
-        case OperationResult.Failure:
+        case OperationResult.Failed:
           return localizationService.TranslateByKey("Wizard_Steps_Select_MigrationStatus_Failed");
         
-        case OperationResult.Success:
+        case OperationResult.Migrated:
           return localizationService.TranslateByKey("Wizard_Steps_Select_MigrationStatus_Migrated");
         
         default:

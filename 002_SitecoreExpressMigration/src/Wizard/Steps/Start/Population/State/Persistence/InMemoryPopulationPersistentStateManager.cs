@@ -3,6 +3,8 @@ using Sitecore.ExpressMigration.Core.LocalStorage.Migrations;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population.State.Persistence
 {
+	using Migration = global::Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
 	/// <summary>
 	/// Represents an object that manages the persistent state related to population for a migration.
 	/// Persistent state is stored in memory only.
@@ -10,10 +12,10 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population.State.Persiste
 	public class InMemoryPopulationPersistentStateManager : IPopulationPersistentStateManager
 	{
 		/// <inheritdoc />
-		public bool Failed => this.PopulationStatus.State == PopulationState.Failed;
+		public bool Failed => this.PopulationStatus.State == PopulationState.Error;
 
 		/// <inheritdoc />
-		public bool Finished => this.PopulationStatus.State == PopulationState.Finished;
+		public bool Finished => this.PopulationStatus.State == PopulationState.Done;
 
 		/// <inheritdoc />
 		public bool InProgress => this.PopulationStatus.State == PopulationState.InProgress;
@@ -25,7 +27,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population.State.Persiste
 		public bool RePopulationRequired => this.PopulationStatus.State == PopulationState.RePopulationRequired;
 
 		/// <inheritdoc />
-		public bool WasAlreadyRun => this.PopulationStatus.State != PopulationState.NotExecuted;
+		public bool WasAlreadyRun => this.PopulationStatus.State != PopulationState.None;
 
 		[NotNull]
 		protected Migration Migration { get; }
@@ -56,13 +58,13 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population.State.Persiste
 			// state is Failed.
 			Assert.ArgumentNotNullOrEmpty(errorMessage, nameof(errorMessage));
 
-			this.UpdateStatus(PopulationState.Failed, errorMessage);
+			this.UpdateStatus(PopulationState.Error, errorMessage);
 		}
 
 		/// <inheritdoc />
 		public void SetFinished()
 		{
-			this.UpdateStatus(PopulationState.Finished);
+			this.UpdateStatus(PopulationState.Done);
 		}
 
 		/// <inheritdoc />

@@ -5,6 +5,8 @@ using Sitecore.ExpressMigration.Core.LocalStorage.Migrations;
 
 namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population.State.Persistence
 {
+	using Migration = global::Sitecore.ExpressMigration.Core.LocalStorage.Migrations.Migration;
+
 	/// <summary>
 	/// Represents an object that creates objects that manage persistent state related to population. 
 	/// </summary>

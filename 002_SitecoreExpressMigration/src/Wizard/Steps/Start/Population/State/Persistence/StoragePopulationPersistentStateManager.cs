@@ -18,7 +18,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Start.Population.State.Persiste
 		/// </summary>
 		/// <param name="migrationStorage">The migration storage.</param>
 		public StoragePopulationPersistentStateManager([NotNull] IMigrationStorage migrationStorage)
-			: base(migrationStorage.GetMigration() ?? Migration.CreateEmptyEntity())
+			: base(migrationStorage.GetOrCreateMigration() ?? Core.LocalStorage.Migrations.Migration.CreateEmptyEntity())
 		{
 			// This check runs after the base call has already used migrationStorage, so a null
 			// argument fails in that call before the assert is reached.

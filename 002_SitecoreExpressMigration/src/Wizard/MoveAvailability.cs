@@ -1,0 +1,9 @@
+namespace Sitecore.ExpressMigration.Wizard
+{
+  public enum MoveAvailability
+  {
+    Available,
+    NotAvailable,
+    Invalid
+  }
+}

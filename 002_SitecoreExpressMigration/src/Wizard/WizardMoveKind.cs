@@ -1,0 +1,8 @@
+namespace Sitecore.ExpressMigration.Wizard
+{
+  public enum WizardMoveKind
+  {
+    ForwardMove,
+    BackwardMove
+  }
+}

@@ -1,3 +1,0 @@
-namespace Sitecore.ExpressMigration.Core.Population
-{
-}
