@@ -46,7 +46,7 @@ namespace Sitecore.ExpressMigration.Core.LocalStorage.Sqlite
     {
       // The table name is inserted into the SQL text directly and is never passed as a parameter.
       // VACUUM takes a schema name, not a table, so it runs plain, on the whole database.
-      this.DbQueryRunner.Execute($@"DELETE FROM {this.TableName}; VACUUM {this.TableName};");
+      this.DbQueryRunner.Execute($@"DELETE FROM {this.TableName}; VACUUM;");
     }
 
     public void Insert(T operation)
