@@ -1,5 +1,7 @@
 using Sitecore.ExpressMigration.Core.Diagnostics;
+using Sitecore.ExpressMigration.Core.Pipelines.Initialize.InitializeComparisonInstance;
 using Sitecore.ExpressMigration.Core.Pipelines.Initialize.InitializeEtalonInstance;
+using Sitecore.ExpressMigration.Core.Pipelines.Initialize.InitializeInstance;
 using Sitecore.ExpressMigration.Core.Pipelines.Initialize.InitializeMigrationContext;
 using Sitecore.ExpressMigration.Core.Pipelines.Migration.MigrateFiles;
 using Sitecore.ExpressMigration.Core.Pipelines.Migration.MigrateItems;
@@ -57,9 +59,19 @@ namespace Sitecore.ExpressMigration.Core.Pipelines
         this.pipelineService = pipelineService;
       }
 
+      public void InitializeComparisonInstance(InitializeComparisonInstanceArgs args)
+      {
+        this.pipelineService.Run("initialize.initializeComparisonInstance", args);
+      }
+
       public void InitializeEtalonInstance(InitializeEtalonInstanceArgs args)
       {
         this.pipelineService.Run("initialize.initializeEtalonInstance", args);
+      }
+
+      public void InitializeInstance(InitializeInstanceArgs args)
+      {
+        this.pipelineService.Run("initialize.initializeInstance", args);
       }
 
       public void InitializeMigrationContext(InitializeMigrationContextArgs args)

@@ -154,7 +154,7 @@ namespace Sitecore.ExpressMigration.Wffm.Strategy
             Id = ID.NewId(),
             Created = parameters.Created,
             FieldId = LocalizedParametersFieldId,
-            FieldType = FieldRowType.LongText,
+            FieldType = FieldRowType.Unversioned,
             Updated = parameters.Updated,
             Language = language
           };

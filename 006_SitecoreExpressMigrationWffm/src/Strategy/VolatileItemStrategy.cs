@@ -112,15 +112,15 @@ namespace Sitecore.ExpressMigration.Wffm.Strategy
 
 			// Identical hashes mean the item already exists unchanged; differing hashes turn it
 			// into a volatile update.
-			operation.State = OperationState.Identity;
+			operation.State = OperationState.Unprocessed;
 
 			if (comparisonItemHash == sourceItemHash)
 			{
-				operation.ModificationState = ModificationState.None;
+				operation.ModificationState = ModificationState.Equal;
 			}
 			else
 			{
-				operation.ModificationState = ModificationState.Update;
+				operation.ModificationState = ModificationState.Modified;
 
 				operation.IsVolatile = true;
 			}

@@ -3,6 +3,7 @@ namespace Sitecore.ExpressMigration.Metadata.Domain.Pipelines
     using Sitecore.ExpressMigration.Core.Diagnostics;
     using Sitecore.ExpressMigration.Core.Pipelines;
     using Sitecore.ExpressMigration.Core.Pipelines.Initialize.InitializeComparisonInstance;
+    using Sitecore.ExpressMigration.Core.Pipelines.Initialize.InitializeEtalonInstance;
     using Sitecore.ExpressMigration.Core.Pipelines.PipelinesService;
 
     /// <summary>
@@ -38,6 +39,11 @@ namespace Sitecore.ExpressMigration.Metadata.Domain.Pipelines
                 // The pipeline name must match the name under which the pipeline is configured; a
                 // rename on either side breaks the call.
                 pipelineService.Run("initialize.initializeComparisonMetadataInstance", args);
+            }
+
+            public void InitializeEtalonMetadataInstance(InitializeEtalonInstanceArgs args)
+            {
+                pipelineService.Run("initialize.initializeEtalonMetadataInstance", args);
             }
         }
     }

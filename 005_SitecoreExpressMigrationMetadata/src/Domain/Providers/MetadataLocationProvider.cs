@@ -40,16 +40,16 @@ namespace Sitecore.ExpressMigration.Metadata.Domain.Providers
             Assert.ArgumentNotNull(serializer, nameof(serializer));
 
             // Both paths are lower-cased so that the plain Replace calls and dictionary lookups
-            // below match regardless of input casing.
+            // below match regardless of input casing; the files are read from the path as given.
             this.metadataPath = metadataPath.ToLower();
             this.serializer = serializer;
             Key = key;
             RootFolder = rootFolder.ToLower();
             // Strips the metadata folder prefix from the root, e.g. "c:\meta" and
-            // "c:\meta\website" give "website".
-            relativeRootPath = RootFolder.Replace(this.metadataPath, string.Empty).Trim('\\');
+            // "c:\meta\website" give "website"; written with '\' as the keys are.
+            relativeRootPath = RootFolder.Replace(this.metadataPath, string.Empty).Replace('/', '\\').Trim('\\');
             Filter = new FileFilter();
-            metadataLazy = new Lazy<Dictionary<string, FileMetadata>>(LoadMetadata, LazyThreadSafetyMode.ExecutionAndPublication);
+            metadataLazy = new Lazy<Dictionary<string, FileMetadata>>(() => LoadMetadata(metadataPath), LazyThreadSafetyMode.ExecutionAndPublication);
         }
 
         /// <summary>
@@ -94,13 +94,13 @@ namespace Sitecore.ExpressMigration.Metadata.Domain.Providers
             // Keeps keys with a further separator after the prefix and takes the segment up to it,
             // e.g. "website\bin\a.dll" under "website\" gives "bin\".
             var filePaths = Metadata.Select(kv => kv.Key)
-                .Where(f => f.StartsWith(fullRelativeDirectoryPath, StringComparison.InvariantCultureIgnoreCase) && f.IndexOf(Path.DirectorySeparatorChar, currentDirPathLength) > -1)
+                .Where(f => f.StartsWith(fullRelativeDirectoryPath, StringComparison.InvariantCultureIgnoreCase) && f.IndexOf('\\', currentDirPathLength) > -1)
                 .Where(f => !Filter.IsDirectoryIgnored(Path.Combine(metadataPath, f)))
                 .Select(f => new
                 {
                     fullName = f,
                     fullRelativePathLength = currentDirPathLength,
-                    rootPathEndPos = f.IndexOf(Path.DirectorySeparatorChar, currentDirPathLength)
+                    rootPathEndPos = f.IndexOf('\\', currentDirPathLength)
                 })
                 .Select(x => x.fullName.Substring(x.fullRelativePathLength, x.rootPathEndPos - x.fullRelativePathLength))
                 .Distinct(StringComparer.InvariantCultureIgnoreCase)
@@ -116,9 +116,14 @@ namespace Sitecore.ExpressMigration.Metadata.Domain.Providers
             return GetFile(relativePath).Hash;
         }
 
+        /// <summary>
+        /// Paths relative to RootFolder with the platform's separator, as the source side lists
+        /// them: the keys of a location below the metadata root lose that location's prefix.
+        /// </summary>
         public IEnumerable<string> GetFilePaths()
         {
-            return GetFilePaths(relativeRootPath);
+            var rootPrefix = EnsureTrailingBackslash(relativeRootPath);
+            return GetFilePaths(rootPrefix).Select(path => path.Substring(rootPrefix.Length).Replace('\\', Path.DirectorySeparatorChar));
         }
 
         public IEnumerable<string> GetFilePaths(string directory)
@@ -147,7 +152,7 @@ namespace Sitecore.ExpressMigration.Metadata.Domain.Providers
             }
 
             var filePaths = Metadata.Select(kv => kv.Key)
-                .Where(f => f.StartsWith(fullRelativeDirectoryPath, StringComparison.InvariantCultureIgnoreCase) && f.IndexOf(Path.DirectorySeparatorChar, fullRelativeDirectoryPath.Length) == -1)
+                .Where(f => f.StartsWith(fullRelativeDirectoryPath, StringComparison.InvariantCultureIgnoreCase) && f.IndexOf('\\', fullRelativeDirectoryPath.Length) == -1)
                 .Where(f => !Filter.IsFileIgnored(Path.Combine(metadataPath, f)))
                 .Select(x => x.Substring(fullRelativeDirectoryPath.Length));
 
@@ -171,15 +176,15 @@ namespace Sitecore.ExpressMigration.Metadata.Domain.Providers
 
         /// <summary>
         /// Accepts absolute or relative paths and always yields a lower-cased path under the root,
-        /// e.g. "Bin\A.dll" becomes "website\bin\a.dll".
+        /// with '\' separators as in the keys, e.g. "Bin/A.dll" becomes "website\bin\a.dll".
         /// </summary>
         private string EnsureRelativePath(string path)
         {
-            path = path.ToLower().Replace(metadataPath, string.Empty).TrimStart('\\');
+            path = path.ToLower().Replace(metadataPath, string.Empty).Replace('/', '\\').TrimStart('\\');
 
             if (!path.StartsWith(relativeRootPath))
             {
-                path = Path.Combine(relativeRootPath, path);
+                path = EnsureTrailingBackslash(relativeRootPath) + path;
             }
 
             return path;
@@ -199,10 +204,10 @@ namespace Sitecore.ExpressMigration.Metadata.Domain.Providers
             return fileMetadata;
         }
 
-        private Dictionary<string, FileMetadata> LoadMetadata()
+        private Dictionary<string, FileMetadata> LoadMetadata(string metadataFolder)
         {
             // Reads "files.json" directly under the metadata folder.
-            var fileName = Path.Combine(metadataPath, FileNames.Files);
+            var fileName = Path.Combine(metadataFolder, FileNames.Files);
             return serializer.ReadFromFile<Dictionary<string, FileMetadata>>(fileName);
         }
     }

@@ -12,7 +12,7 @@ namespace Sitecore.ExpressMigration.Metadata.Infrastructure.Abstraction
 
         void CopyFile(string sourceFileName, string destFileName);
 
-        void CreateFolder(string directory);
+        void CreateFolder(string path);
 
         /// <summary>
         /// The caller owns and must dispose the returned writer.
@@ -21,7 +21,7 @@ namespace Sitecore.ExpressMigration.Metadata.Infrastructure.Abstraction
 
         void DeleteFile(string fileName);
 
-        void DeleteFolder(string directory);
+        void DeleteFolder(string path);
 
         /// <summary>
         /// Join root and path and convert result to absolute path

@@ -28,5 +28,11 @@ namespace Sitecore.ExpressMigration.Core.Pipelines.Initialize.InitializeMigratio
 
     [CanBeNull]
     public MigrationContext MigrationContext { get; set; }
+
+    [CanBeNull]
+    public IInstance SourceInstance { get; set; }
+
+    [CanBeNull]
+    public IInstance TargetInstance { get; set; }
   }
 }
