@@ -14,8 +14,9 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.SelectFiles
 {
   /// <summary>
   /// Wizard step for choosing which files and folders to migrate. It builds its view once per
-  /// selection session and reuses it on later entries until a backward move discards the shared
-  /// selection context.
+  /// selection session and reuses it on later entries until leaving the selection steps (a backward
+  /// move from here, a forward move from the last selection step) discards the shared selection
+  /// context.
   /// </summary>
   public class SelectFilesStep : SelectionStepBase
   {

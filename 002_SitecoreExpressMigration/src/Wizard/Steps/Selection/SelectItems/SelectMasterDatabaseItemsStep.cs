@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Sitecore.ExpressMigration.Core.Configuration;
 using Sitecore.ExpressMigration.Core.Data;
 using Sitecore.ExpressMigration.Core.Diagnostics;
@@ -71,6 +72,19 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.SelectItems {
 
     protected override void SetStepContext(SelectionAllStepsContext allStepsContext, SelectionStepContext context) {
       allStepsContext.MasterDbContext = context;
+    }
+
+    /// <summary>
+    /// Moving forward leaves the selection steps for the migration, which reads the operation
+    /// states: every selection context is disposed, which flushes the changes, and then cleared.
+    /// </summary>
+    public override async Task<bool> OnStepLeavingAsync(WizardMoveKind moveKind) {
+      if(moveKind == WizardMoveKind.ForwardMove && StepsContext.SelectionAllStepsContext != null) {
+        await StepsContext.SelectionAllStepsContext.DisposeAsync();
+        StepsContext.SelectionAllStepsContext = null;
+      }
+
+      return await base.OnStepLeavingAsync(moveKind);
     }
   }
 }
