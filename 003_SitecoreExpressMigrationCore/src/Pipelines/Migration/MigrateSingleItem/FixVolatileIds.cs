@@ -23,7 +23,7 @@ namespace Sitecore.ExpressMigration.Core.Pipelines.Migration.MigrateSingleItem
         /// every run in the process. MatchingIds is keyed by source item id.
         /// </summary>
         private static readonly ConcurrentDictionary<Guid, Guid> MatchingIds = new ConcurrentDictionary<Guid, Guid>();
-        private static readonly Dictionary<string, HashSet<Guid>> VolatileIds = new Dictionary<string, HashSet<Guid>>();
+        private static readonly ConcurrentDictionary<string, HashSet<Guid>> VolatileIds = new ConcurrentDictionary<string, HashSet<Guid>>();
         private readonly IVolatileItemInspector volatileInspector;
 
         public FixVolatileIds(IVolatileItemInspector volatileInspector)
@@ -101,8 +101,8 @@ namespace Sitecore.ExpressMigration.Core.Pipelines.Migration.MigrateSingleItem
 
         private bool IsParentVolatile(ItemOperation operation, IItemOperationsStorage itemOperationsStorage)
         {
-            // Double-checked locking: the set for a database is built once under the lock.
-            // Unlocked reads rely on a published set never being modified afterwards.
+            // Double-checked locking: the set for a database is built once under the lock. The
+            // unlocked read is safe on the concurrent dictionary, and a published set is never modified.
             if (!VolatileIds.TryGetValue(operation.Database, out HashSet<Guid> volatileIdsSet))
             {
                 lock (VolatileIds)
