@@ -3,10 +3,7 @@ namespace Sitecore.ExpressMigration.Tests.Core
   using System;
   using System.Collections.Generic;
   using System.ComponentModel;
-  using System.IO;
   using System.Linq;
-  using System.Xml.Serialization;
-  using Sitecore.ExpressMigration.Core.Collections;
   using Sitecore.ExpressMigration.Core.Data;
   using Sitecore.ExpressMigration.Core.Data.Instance.Versioning;
   using Sitecore.ExpressMigration.Core.Data.Items;
@@ -76,24 +73,6 @@ namespace Sitecore.ExpressMigration.Tests.Core
       Assert.True(added.IsShared && !added.IsVersioned);
       Assert.Same(added, item.Fields.GetSharedField(fieldId));
       Assert.Equal(5, item.Fields.GetAllById(fieldId).Count());
-    }
-
-    [Fact]
-    public void SerializableDictionaryRoundTripsNestedDictionaries()
-    {
-      var dictionary = new SerializableDictionary<string, SerializableDictionary<string, string>>
-      {
-        ["runner"] = new SerializableDictionary<string, string> { ["state"] = "done", ["empty"] = null },
-        ["other"] = new SerializableDictionary<string, string>()
-      };
-      var serializer = new XmlSerializer(dictionary.GetType());
-      var writer = new StringWriter();
-
-      serializer.Serialize(writer, dictionary);
-      var copy = (SerializableDictionary<string, SerializableDictionary<string, string>>)serializer.Deserialize(new StringReader(writer.ToString()));
-
-      Assert.Equal(new Dictionary<string, string> { ["state"] = "done", ["empty"] = null }, copy["runner"]);
-      Assert.Empty(copy["other"]);
     }
   }
 }

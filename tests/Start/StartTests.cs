@@ -53,26 +53,17 @@ namespace Sitecore.ExpressMigration.Tests.Start
       }
     }
 
-    [Theory]
-    [InlineData("pluginManager")]
-    [InlineData("volatileItemInspector")]
-    [InlineData("instances/versionsService")]
-    [InlineData("instances/configurationBuilder")]
-    [InlineData("dataProviders/dataProviderFactory")]
-    [InlineData("files/fileLocationFactory")]
-    [InlineData("files/locationContainerBuilder")]
-    [InlineData("itemInfo/itemInfoProviderFactory")]
-    [InlineData("migration/metadataSource")]
-    [InlineData("migration/managerFactory")]
-    [InlineData("configurationDifference/resolverFactory")]
-    [InlineData("configurationDifference/contentInjector")]
-    public void SharedObjectsForTheWizardAndPlugins_AreCreated(string path)
+    [Fact]
+    public void SharedObjectsForTheWizardAndPlugins_AreCreated()
     {
       using (var program = new ProgramFolder())
       {
         var factory = program.Start();
 
-        Assert.NotNull(factory.CreateObject<object>(path));
+        foreach (var path in new[] { "pluginManager", "volatileItemInspector", "instances/versionsService", "instances/configurationBuilder", "dataProviders/dataProviderFactory", "files/fileLocationFactory", "files/locationContainerBuilder", "itemInfo/itemInfoProviderFactory", "migration/metadataSource", "migration/managerFactory", "configurationDifference/resolverFactory", "configurationDifference/contentInjector" })
+        {
+          Assert.NotNull(factory.CreateObject<object>(path));
+        }
       }
     }
 

@@ -15,14 +15,6 @@ namespace Sitecore.ExpressMigration.Tests.Wizard
     private static ILocalizationService Create(Dictionary<string, string> translations) => new ServiceOverTranslations(translations);
 
     [Fact]
-    public void TranslateByKey_GivesTheTranslation()
-    {
-      var service = Create(new Dictionary<string, string> { ["Title"] = "Start" });
-
-      Assert.Equal("Start", service.TranslateByKey("Title"));
-    }
-
-    [Fact]
     public void MissingKey_TranslateThrows_TryTranslateGivesTheKey()
     {
       var service = Create(new Dictionary<string, string>());

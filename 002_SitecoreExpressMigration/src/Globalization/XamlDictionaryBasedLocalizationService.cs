@@ -26,8 +26,7 @@ namespace Sitecore.ExpressMigration.Globalization
     }
 
     /// <summary>
-    /// The scoped service starts from a copy of these translations; the reader's own translations
-    /// win over them.
+    /// Uses the given translations as they are (CreateScopedService passes a merged copy).
     /// </summary>
     protected XamlDictionaryBasedLocalizationService([NotNull] Dictionary<string, string> translations)
     {

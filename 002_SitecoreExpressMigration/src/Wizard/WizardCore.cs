@@ -245,16 +245,6 @@ namespace Sitecore.ExpressMigration.Wizard
           nextStep = GetElementByIndexOrDefault(CoreWizardSteps, nextStepIndex);
         }
 
-        // Skipped past the last step, a forward move finalizes as from the final step; skipped
-        // past the first step, a backward move is cancelled.
-        if (nextStep == null && !WasFinalized)
-        {
-          if (moveKind == WizardMoveKind.BackwardMove)
-            return;
-          WasFinalized = true;
-          nextStepIndex = activeStepIndex;
-        }
-
         // The active step changes only after the new step has accepted entering and before the old
         // step is told it was left.
         SetNewActiveStepByIndex(nextStepIndex);

@@ -23,7 +23,7 @@ namespace Sitecore.ExpressMigration.Core.Population.Persistence
         public bool RePopulationRequired => this.PopulationStatus.State == PopulationState.RePopulationRequired;
 
         /// <summary>
-        /// Any state other than NotStarted, including Error, counts as already run.
+        /// Any state other than None, including Error, counts as already run.
         /// </summary>
         public bool WasAlreadyRun => this.PopulationStatus.State != PopulationState.None;
 
