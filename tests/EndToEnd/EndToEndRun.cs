@@ -19,11 +19,13 @@ namespace Sitecore.ExpressMigration.Tests.EndToEnd
   using Sitecore.ExpressMigration.Core.Population;
   using Sitecore.ExpressMigration.Stubs.SqlServer;
   using Sitecore.ExpressMigration.Tests.Start;
+  using Sitecore.ExpressMigration.Wizard.Steps.Selection.SelectItems.Common;
 
   /// <summary>
   /// One run of the program's jobs over <see cref="SeedInstances"/>, through the objects of the shipped App.config
   /// with the SQL Server stand-in's include: the migration context, then (on first use) the population and then the
-  /// migration of what the selection steps would queue: every new, modified or deleted item, and the site's files.
+  /// migration of what the selection steps would queue: every new, modified or deleted master item, the new core item
+  /// (preselected in the core step's item tree and flushed as the step flushes it), and the site's files.
   /// </summary>
   public sealed class EndToEndRun : IDisposable
   {
@@ -115,6 +117,9 @@ namespace Sitecore.ExpressMigration.Tests.EndToEnd
       _ = this.population.Value;
       var items = ServiceLocator.ItemOperationsStorage.GetAllLazy("master").Where(o => o.ModificationState != Sitecore.ExpressMigration.Core.Data.ModificationState.Equal).ToList();
       var files = ServiceLocator.FileOperationsStorage.GetAllLazy().Where(o => QueuedFiles.Contains(o.Path.Replace('\\', '/').TrimStart('/'))).ToList();
+      var coreTree = new DatabaseSelectionTreeDataSourceFactory().CreateDataSourceAsync(ServiceLocator.ItemOperationsStorage.GetAllLazy("core")).Result;
+      var converter = new ItemOperationInfoReader();
+      ServiceLocator.ItemOperationsStorage.UpdateState(coreTree.GetChangedSelections().Select(c => new OperationStateUpdate(c.Id, converter.GetOperationState(c.IsSelectedNew))));
       items.ForEach(o => o.State = OperationState.Queued);
       files.ForEach(o => o.State = OperationState.Queued);
       ServiceLocator.ItemOperationsStorage.UpdateState(items.Select(OperationStateUpdate.FromOperation));

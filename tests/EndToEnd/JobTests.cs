@@ -37,7 +37,9 @@ namespace Sitecore.ExpressMigration.Tests.EndToEnd
       Assert.Equal(Tuple.Create(ModificationState.Modified, OperationState.Ignored), items[ModifiedId]);
       Assert.Equal(Tuple.Create(ModificationState.Deleted, OperationState.Ignored), items[DeletedId]);
       Assert.Equal(Tuple.Create(ModificationState.Equal, OperationState.Ignored), items[EqualId]);
-      Assert.Equal(ModificationState.Equal, this.run.ItemOperations.Single(o => o.Database == "core").ModificationState);
+      var core = this.run.ItemOperations.Where(o => o.Database == "core").ToDictionary(o => new ID(o.ItemId), o => Tuple.Create(o.ModificationState, o.State));
+      Assert.Equal(Tuple.Create(ModificationState.Equal, OperationState.Ignored), core[RootId]);
+      Assert.Equal(Tuple.Create(ModificationState.New, OperationState.Unprocessed), core[CoreNewId]);
       Assert.Equal(Tuple.Create(ModificationState.New, OperationState.Unprocessed), files["layouts/Home.aspx"]);
       Assert.Equal(Tuple.Create(ModificationState.Modified, OperationState.Ignored), files["css/site.css"]);
       Assert.Equal(Tuple.Create(ModificationState.Deleted, OperationState.Ignored), files["old.txt"]);
@@ -62,6 +64,7 @@ namespace Sitecore.ExpressMigration.Tests.EndToEnd
       Assert.Equal("text", modified.GetVersionedField(TextFieldId, "en", 1).Value);
       Assert.False(target.ItemExists(DeletedId));
       Assert.True(target.ItemExists(EqualId));
+      Assert.Equal("Core new", this.run.Providers.CreateItemDataProvider(this.run.Seed.Instances[Target].CoreConnectionString).GetItemRecord(CoreNewId).ItemDefinition.Name);
       Assert.Equal(0, ServiceLocator.ItemOperationsStorage.GetCount("master", OperationState.Queued));
     }
 

@@ -13,7 +13,7 @@ namespace Sitecore.ExpressMigration.Tests.EndToEnd
 
   /// <summary>
   /// Three instances made by the test: a clean comparison instance (the source's version as installed), the source
-  /// (changed from it: one item new, one modified, one deleted, one equal; files and configuration alike; accounts) and
+  /// (changed from it: one item new, one modified, one deleted, one equal, one core item new; files and configuration alike; accounts) and
   /// the target (a clean instance of the new version). Each is a website folder plus core and master databases, written
   /// through the project's own data providers (on the SQL Server stand-in when the factory is configured so).
   /// </summary>
@@ -31,6 +31,7 @@ namespace Sitecore.ExpressMigration.Tests.EndToEnd
     public static readonly ID ModifiedId = new ID("{E0000000-0000-0000-0000-000000000002}");
     public static readonly ID DeletedId = new ID("{E0000000-0000-0000-0000-000000000003}");
     public static readonly ID NewId = new ID("{E0000000-0000-0000-0000-000000000004}");
+    public static readonly ID CoreNewId = new ID("{E0000000-0000-0000-0000-000000000005}");
     public static readonly ID BlobId = new ID("{B0000000-0000-0000-0000-000000000001}");
 
     public static readonly DateTime Date = new DateTime(2020, 1, 2, 3, 4, 5);
@@ -140,6 +141,7 @@ namespace Sitecore.ExpressMigration.Tests.EndToEnd
       master.RewriteItem(Item(EqualId, ContentId, "Equal", Field(TitleFieldId, "same")));
       if (instance == Source)
       {
+        core.RewriteItem(Item(CoreNewId, RootId, "Core new"));
         master.RewriteItem(Item(ModifiedId, ContentId, "Modified", Field(TitleFieldId, "after"), Field(TextFieldId, "text", "en", 1)));
         master.RewriteItem(
           Item(NewId, ContentId, "New", Field(TitleFieldId, "new"), Field(BlobFieldId, BlobId.ToString()), Field(TextFieldId, "one", "en", 1), Field(TextFieldId, "two", "en", 2)));
