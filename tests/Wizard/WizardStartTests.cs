@@ -79,7 +79,7 @@ namespace Sitecore.ExpressMigration.Tests.Wizard
         // Include files match an element without attributes by its name alone: no param may merge into another.
         var merged = new[] { "wizard", "pipelines/initialize/mainWindow", "pipelines/wizardSteps" }.SelectMany(path => configuration.XPathSelectElement(path).Descendants("param"));
         Assert.Equal(include.Descendants("param").Count(), merged.Count());
-        Assert.Equal(8, configuration.XPathSelectElements("wizard/core/param/*").Count());
+        Assert.Equal(9, configuration.XPathSelectElements("wizard/core/param/*").Count());
         Assert.Equal(2, configuration.XPathSelectElements("pipelines/initialize/mainWindow/processor").Count());
         Assert.Equal(
           "Sitecore.ExpressMigration.Metadata.UI.EnableMetadataSupport, Sitecore.ExpressMigration.Metadata",
