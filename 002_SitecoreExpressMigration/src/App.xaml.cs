@@ -10,6 +10,7 @@ using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.Pipelines;
 using Sitecore.ExpressMigration.Core.Pipelines.PipelinesService;
 using Sitecore.ExpressMigration.Pipelines.InitializeMainWindow;
+using Sitecore.ExpressMigration.Stubs.ReactiveUIWpf;
 
 namespace Sitecore.ExpressMigration
 {
@@ -27,6 +28,8 @@ namespace Sitecore.ExpressMigration
     protected override void OnStartup(StartupEventArgs e)
     {
       base.OnStartup(e);
+      // ReactiveUI's WPF part: view activation for WhenActivated and the dispatcher as RxApp.MainThreadScheduler.
+      Registrations.Register();
 
       ILogger logger = null;
       // Any failure here leaves no usable container or logger, so the catch shows a message and
