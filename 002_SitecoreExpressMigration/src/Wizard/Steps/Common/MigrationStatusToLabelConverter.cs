@@ -1,7 +1,9 @@
+using Sitecore.ExpressMigration.Core.Configuration;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.Globalization;
 using Sitecore.ExpressMigration.Core.Migration.Runners;
 using System;
+using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Windows.Data;
 
@@ -18,6 +20,15 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Common
         #endregion
 
         #region Constructors
+        /// <summary>
+        /// Runtime wiring for XAML, which creates a converter only through a parameterless
+        /// constructor.
+        /// </summary>
+        [ExcludeFromCodeCoverage]
+        public MigrationStatusToLabelConverter() : this(ServiceLocator.LocalizationService)
+        {
+        }
+
         public MigrationStatusToLabelConverter(ILocalizationService localizationService)
         {
             Assert.ArgumentNotNull(localizationService, nameof(localizationService));
