@@ -3,10 +3,10 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
 using Sitecore.ExpressMigration.Core;
+using Sitecore.ExpressMigration.Core.Configuration;
 using Sitecore.ExpressMigration.Core.Data.Instance;
 using Sitecore.ExpressMigration.Core.Data.Instance.Versioning;
 using Sitecore.ExpressMigration.Core.Database;
-using Sitecore.ExpressMigration.Core.Database.SqlServer;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.Helpers;
 using Sitecore.ExpressMigration.Core.Migration.Reporting;
@@ -114,7 +114,7 @@ namespace Sitecore.ExpressMigration.Wffm
         }
 
         /// <summary>
-        /// Form data goes to SQL Server through the program's own SQL Server classes.
+        /// Form data goes to SQL Server through the program's configured SQL Server factories.
         /// </summary>
         [ExcludeFromCodeCoverage]
         private static IStrategyFactory CreateStrategyFactory(IWffmVersionInfoRepository versionInfoRepo)
@@ -123,8 +123,9 @@ namespace Sitecore.ExpressMigration.Wffm
             return new StrategyFactory(
                 new FormDataProviderFactory(
                     new RetryingDbQueryRunnerFactory(retryer),
-                    new RetryingSqlServerBulkInsertFactory(new SqlServerConnectionFactory(), retryer),
-                    new SqLiteConnectionStringTuner()),
+                    ServiceLocator.BulkInsertFactory,
+                    new SqLiteConnectionStringTuner(),
+                    ServiceLocator.SqlServerConnectionFactory),
                 versionInfoRepo);
         }
 

@@ -102,7 +102,7 @@ namespace Sitecore.ExpressMigration.Tests.Start
         // The wizard stores a chosen version only if it is an InstanceVersion.
         var sourceVersions = service.GetSupportedSourceVersions().ToList();
         Assert.All(sourceVersions, version => Assert.IsType<InstanceVersion>(version));
-        Assert.Equal(new[] { "8.0 rev. 0", "8.1 rev. 0" }, sourceVersions.Cast<InstanceVersion>().Select(version => version.GetPersistentKey()));
+        Assert.Equal(new[] { "6.6 rev. 0", "7.0 rev. 0", "7.1 rev. 0", "7.2 rev. 0", "7.5 rev. 0", "8.0 rev. 0", "8.1 rev. 0" }, sourceVersions.Cast<InstanceVersion>().Select(version => version.GetPersistentKey()));
         Assert.Equal(new[] { "8.2 rev. 160729" }, service.GetSupportedTargetVersions().Select(version => version.ToString()));
       }
     }

@@ -3,61 +3,22 @@ namespace Sitecore.ExpressMigration.Tests.Wffm
   using System;
   using System.Collections.Generic;
   using System.Xml;
-  using Sitecore.ExpressMigration.Core;
   using Sitecore.ExpressMigration.Core.Data.Instance.Configuration;
   using Sitecore.ExpressMigration.Core.Files;
   using Sitecore.ExpressMigration.Core.Database;
   using Sitecore.ExpressMigration.Core.Migration.Reporting;
   using Sitecore.ExpressMigration.Core.Migration.Status;
   using Sitecore.ExpressMigration.Core.Plugin;
-  using Sitecore.ExpressMigration.Core.Plugin.Persistence;
-  using Sitecore.ExpressMigration.Wffm.Database;
-  using Sitecore.ExpressMigration.Wffm.Database.SqlServer;
-  using Sitecore.ExpressMigration.Wffm.Extensions;
+  using Sitecore.ExpressMigration.Wffm;
 
   /// <summary>
-  /// The plugin repository a test gives the program's plugin manager: the plugin over the sites under test (set
-  /// before the factory creates the manager; tests that start the program run one at a time).
+  /// The plugin repository a test gives the program's plugin manager: it creates the plugin as PluginRepository
+  /// creates each plugin type of a plugins\*.dll, which can't be scanned under Mono (its exported validators derive
+  /// from WPF-typed wizard classes).
   /// </summary>
-  public class WffmSitesPluginRepository : IPluginRepository
+  public class WffmPluginRepository : IPluginRepository
   {
-    public static WffmSites Sites { get; set; }
-
-    public IReadOnlyCollection<IModulePlugin> LoadPlugins() => new IModulePlugin[] { Sites.CreatePlugin() };
-  }
-
-  /// <summary>
-  /// The plugin's own provider factory, except that the target forms database is reached through the SQL Server
-  /// stand-in: FormDataProviderFactory creates its SQL Server connections itself.
-  /// </summary>
-  public class StandInTargetFormDataProviderFactory : IFormDataProviderFactory
-  {
-    private readonly FormDataProviderFactory sourceFactory;
-
-    private readonly IDbQueryRunnerFactory runnerFactory;
-
-    private readonly IDbConnectionFactory connections;
-
-    private readonly IBulkInsertFactory bulkInsertFactory;
-
-    public StandInTargetFormDataProviderFactory(IDbQueryRunnerFactory runnerFactory, IDbConnectionFactory connections, IBulkInsertFactory bulkInsertFactory)
-    {
-      this.sourceFactory = new FormDataProviderFactory(runnerFactory, bulkInsertFactory, new SqLiteConnectionStringTuner());
-      this.runnerFactory = runnerFactory;
-      this.connections = connections;
-      this.bulkInsertFactory = bulkInsertFactory;
-    }
-
-    public ISourceFormDataProvider CreateSourceFormDataProvider(MigrationContext context, IPluginPersistentState persistentState)
-    {
-      return this.sourceFactory.CreateSourceFormDataProvider(context, persistentState);
-    }
-
-    public ITargetFormDataProvider CreateTargetFormDataProvider(MigrationContext context, IPluginPersistentState persistentState)
-    {
-      var connectionString = persistentState.GetTargetConnectionString();
-      return new SqlServerWffm82DataProvider(this.runnerFactory.CreateRunner(connectionString, this.connections), this.bulkInsertFactory.CreateBulkInsert(connectionString));
-    }
+    public IReadOnlyCollection<IModulePlugin> LoadPlugins() => new IModulePlugin[] { new WffmPlugin() };
   }
 
   /// <summary>

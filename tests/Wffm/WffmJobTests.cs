@@ -4,6 +4,7 @@ namespace Sitecore.ExpressMigration.Tests.Wffm
   using System.Linq;
   using Sitecore.ExpressMigration.Core.Configuration;
   using Sitecore.ExpressMigration.Core.Data;
+  using Sitecore.ExpressMigration.Core.Data.Instance.Versioning;
   using Sitecore.ExpressMigration.Core.Migration.Disabler;
   using Sitecore.ExpressMigration.Core.Migration.Runners;
   using Sitecore.ExpressMigration.Core.Migration.Runners.Plugins;
@@ -31,34 +32,32 @@ namespace Sitecore.ExpressMigration.Tests.Wffm
     [Fact]
     public void MigratesWebFormsDataFromSqliteSourceToSqlServerTarget()
     {
-      using (var program = new ProgramFolder())
       using (var sites = new WffmSites())
+      using (var program = new ProgramFolder())
       {
-        // Created as PluginRepository creates each plugin type of a plugins\*.dll. The repository itself can't scan
-        // the assembly under Mono: its exported validators derive from WPF-typed wizard classes.
-        var created = (IModulePlugin)Activator.CreateInstance(typeof(WffmPlugin));
-        Assert.Equal(WffmPluginConstants.Key, created.Key);
-        Assert.Equal(new[] { WffmSites.SourceModuleVersion }, created.GetSupportedSourceVersions(sites.Source.Version));
-        Assert.Equal(new[] { WffmSites.TargetModuleVersion }, created.GetSupportedTargetVersion(sites.Target.Version));
-        Assert.True(created.IsModuleInstalled(sites.Source, WffmSites.SourceModuleVersion));
-
-        // The program's plugin manager gets the plugin over the stand-in target.
-        WffmSitesPluginRepository.Sites = sites;
+        // The program on the SQL Server stand-in, over the folder of the sites' databases; its plugin manager gets the
+        // plugin made by the plugin's own wiring.
+        program.AddIncludeFromOutput("SqlServerStandIn.config");
         program.AddInclude(
           "zzz.Wffm.config",
-          "<configuration xmlns:patch=\"http://www.sitecore.net/xmlconfig/\"><sitecore>" +
+          "<configuration xmlns:patch=\"http://www.sitecore.net/xmlconfig/\" xmlns:set=\"http://www.sitecore.net/xmlconfig/set/\"><sitecore>" +
+          "<settings><setting name=\"SqlServerStandIn.DatabaseFolder\" set:value=\"" + sites.Db.Folder + "\" /></settings>" +
           "<pluginManager patch:instead=\"pluginManager\" type=\"" + typeof(PluginManager).AssemblyQualifiedName + "\" singleInstance=\"true\">" +
-          "<param type=\"" + typeof(WffmSitesPluginRepository).AssemblyQualifiedName + "\" />" +
+          "<param type=\"" + typeof(WffmPluginRepository).AssemblyQualifiedName + "\" />" +
           "<param type=\"" + typeof(PluginPersistentStateFactory).AssemblyQualifiedName + "\" />" +
           "<param ref=\"serviceLocator/MigrationStorage\" /><param ref=\"serviceLocator/LocalizationService\" />" +
           "</pluginManager></sitecore></configuration>");
-        var manager = program.Start().CreateObject<IPluginManager>("pluginManager");
+        var factory = program.Start();
+        var manager = factory.CreateObject<IPluginManager>("pluginManager");
+        var plugin = manager.AllPlugins.Single();
+        Assert.Contains(sites.Source.Version, factory.CreateObject<IInstanceVersionsService>("instances/versionsService").GetSupportedSourceVersions());
+        Assert.True(plugin.IsModuleInstalled(sites.Source, WffmSites.SourceModuleVersion));
 
         // What the wizard's basic and module parameter steps save.
         var state = new PluginPersistentStateFactory().CreateStorageBased(WffmPluginConstants.Key);
         state.IsMigrationEnabled = true;
-        state.SourceVersion = WffmSites.SourceModuleVersion;
-        state.TargetVersion = WffmSites.TargetModuleVersion;
+        state.SourceVersion = plugin.GetSupportedSourceVersions(sites.Source.Version).Single();
+        state.TargetVersion = plugin.GetSupportedTargetVersion(sites.Target.Version).Single();
         state.SetSourceDatabaseType(DatabaseType.Sqlite);
         state.SetSourceConnectionString(WffmSites.SourceFormsConnectionString);
         state.SetTargetConnectionString(WffmSites.TargetFormsConnectionString);

@@ -51,7 +51,7 @@ namespace Sitecore.ExpressMigration.Tests.Wffm
       {
         var versions = new WffmVersionInfoRepository();
         // The real provider factory would refuse this state: it names no forms databases.
-        var factory = new StrategyFactory(new FormDataProviderFactory(new UnusedRunnerFactory(), new UnusedBulkInsertFactory(), new SqLiteConnectionStringTuner()), versions);
+        var factory = new StrategyFactory(new FormDataProviderFactory(new UnusedRunnerFactory(), new UnusedBulkInsertFactory(), new SqLiteConnectionStringTuner(), sites.Db.Connections), versions);
         var state = new InMemoryPluginPersistentState(WffmPluginConstants.Key, Migration.CreateEmptyEntity())
                     {
                       SourceVersion = SitecoreVersion.Parse("8.0 rev. 141217"),

@@ -24,6 +24,7 @@ namespace Sitecore.ExpressMigration.Tests.Wffm
   using Sitecore.ExpressMigration.Stubs.SqlServer;
   using Sitecore.ExpressMigration.Tests.SqlServerStub;
   using Sitecore.ExpressMigration.Wffm;
+  using Sitecore.ExpressMigration.Wffm.Database;
   using Sitecore.ExpressMigration.Wffm.Strategy;
   using Sitecore.ExpressMigration.Wffm.Versioning;
 
@@ -65,8 +66,8 @@ namespace Sitecore.ExpressMigration.Tests.Wffm
       this.runnerFactory = new RetryingDbQueryRunnerFactory(new Retryer(0, 1));
       this.CreateTargetFormsDatabase();
 
-      var comparison = this.CreateInstance("comparison", Path.Combine(this.Folder, "comparison", "Website"), "7.2 rev. 140526");
-      this.Source = this.CreateInstance("source", this.SourceWebsite, "7.2 rev. 140526");
+      var comparison = this.CreateInstance("comparison", Path.Combine(this.Folder, "comparison", "Website"), "7.2 rev. 0");
+      this.Source = this.CreateInstance("source", this.SourceWebsite, "7.2 rev. 0");
       this.Target = this.CreateInstance("target", Path.Combine(this.Folder, "target", "Website"), "8.2 rev. 160729");
       this.Comparison = new ComparisonInstance(comparison.ItemInfoProviders, comparison.Locations, comparison.SecurityDataProvider);
       this.Context = new MigrationContext(this.Comparison, this.Source, this.Target);
@@ -112,7 +113,7 @@ namespace Sitecore.ExpressMigration.Tests.Wffm
     }
 
     /// <summary>
-    /// The plugin as the program creates it, except that its target forms database is the stand-in.
+    /// The plugin over the stand-in's factories of this class's databases.
     /// </summary>
     public WffmPlugin CreatePlugin()
     {
@@ -120,9 +121,9 @@ namespace Sitecore.ExpressMigration.Tests.Wffm
       return new WffmPlugin(new StrategyFactory(this.CreateFormDataProviderFactory(), versions), versions);
     }
 
-    public StandInTargetFormDataProviderFactory CreateFormDataProviderFactory()
+    public FormDataProviderFactory CreateFormDataProviderFactory()
     {
-      return new StandInTargetFormDataProviderFactory(this.runnerFactory, this.Db.Connections, new SqliteBulkInsertFactory(this.Db.Connections));
+      return new FormDataProviderFactory(this.runnerFactory, new SqliteBulkInsertFactory(this.Db.Connections), new SqLiteConnectionStringTuner(), this.Db.Connections);
     }
 
     public MigrateSingleItemArgs CreateMigrateSingleItemArgs(ItemOperation operation, IItemOperationsStorage itemOperations, IFileOperationsStorage fileOperations)

@@ -1,3 +1,5 @@
+using Sitecore.ExpressMigration.Core.Database;
+using Sitecore.ExpressMigration.Core.Database.SqlServer;
 using Sitecore.ExpressMigration.Core.Globalization;
 using Sitecore.ExpressMigration.Core.LocalStorage;
 using Sitecore.ExpressMigration.Core.Diagnostics;
@@ -11,6 +13,8 @@ namespace Sitecore.ExpressMigration.Core.Configuration
     /// </summary>
     public class ConfiguredServiceLocator : IServiceLocator
     {
+        public IBulkInsertFactory BulkInsertFactory { get; set; }
+
         public IFileOperationsStorage FileOperationsStorage { get; set; }
 
         public IItemOperationsStorage ItemOperationsStorage { get; set; }
@@ -22,5 +26,7 @@ namespace Sitecore.ExpressMigration.Core.Configuration
         public IMigrationStorage MigrationStorage { get; set; }
 
         public IPipelineService PipelineService { get; set; }
+
+        public ISqlServerConnectionFactory SqlServerConnectionFactory { get; set; }
     }
 }

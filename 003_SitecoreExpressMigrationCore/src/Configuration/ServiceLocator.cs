@@ -1,4 +1,6 @@
 using System;
+using Sitecore.ExpressMigration.Core.Database;
+using Sitecore.ExpressMigration.Core.Database.SqlServer;
 using Sitecore.ExpressMigration.Core.Globalization;
 using Sitecore.ExpressMigration.Core.LocalStorage;
 using Sitecore.ExpressMigration.Core.Diagnostics;
@@ -24,6 +26,8 @@ namespace Sitecore.ExpressMigration.Core.Configuration
             }
         }
 
+        public static IBulkInsertFactory BulkInsertFactory => GetContainerAsserted().BulkInsertFactory;
+
         public static IFileOperationsStorage FileOperationsStorage => GetContainerAsserted().FileOperationsStorage;
 
         public static IItemOperationsStorage ItemOperationsStorage => GetContainerAsserted().ItemOperationsStorage;
@@ -35,6 +39,8 @@ namespace Sitecore.ExpressMigration.Core.Configuration
         public static IMigrationStorage MigrationStorage => GetContainerAsserted().MigrationStorage;
 
         public static IPipelineService PipelineService => GetContainerAsserted().PipelineService;
+
+        public static ISqlServerConnectionFactory SqlServerConnectionFactory => GetContainerAsserted().SqlServerConnectionFactory;
 
         /// <summary>
         /// Throws instead of returning null so a missing initialization fails at the first service

@@ -19,21 +19,25 @@ namespace Sitecore.ExpressMigration.Wffm.Database
     public class FormDataProviderFactory : IFormDataProviderFactory
     {
         private readonly IBulkInsertFactory _bulkInsertFactory;
+        private readonly ISqlServerConnectionFactory _sqlServerConnectionFactory;
         private readonly IDbQueryRunnerFactory _queryRunnerFactory;
         private readonly ISqLiteConnectionStringTuner _sqliteConnectionStringTuner;
 
         public FormDataProviderFactory(
             IDbQueryRunnerFactory queryRunnerFactory,
             IBulkInsertFactory bulkInsertFactory,
-            ISqLiteConnectionStringTuner sqliteConnectionStringTuner)
+            ISqLiteConnectionStringTuner sqliteConnectionStringTuner,
+            ISqlServerConnectionFactory sqlServerConnectionFactory)
         {
             Assert.ArgumentNotNull(queryRunnerFactory, nameof(queryRunnerFactory));
             Assert.ArgumentNotNull(bulkInsertFactory, nameof(bulkInsertFactory));
             Assert.ArgumentNotNull(sqliteConnectionStringTuner, nameof(sqliteConnectionStringTuner));
+            Assert.ArgumentNotNull(sqlServerConnectionFactory, nameof(sqlServerConnectionFactory));
 
             _queryRunnerFactory = queryRunnerFactory;
             _bulkInsertFactory = bulkInsertFactory;
             _sqliteConnectionStringTuner = sqliteConnectionStringTuner;
+            _sqlServerConnectionFactory = sqlServerConnectionFactory;
         }
 
         /// <summary>
@@ -54,7 +58,7 @@ namespace Sitecore.ExpressMigration.Wffm.Database
             {
                 case DatabaseType.SqlServer:
                     return new SqlServerWffm24DataProvider(
-                        _queryRunnerFactory.CreateRunner(connectionString, new SqlServerConnectionFactory()));
+                        _queryRunnerFactory.CreateRunner(connectionString, _sqlServerConnectionFactory));
                 case DatabaseType.Sqlite:
                     // A SQLite connection string may hold a path relative to the source root
                     // folder, so it is resolved before the runner is created.
@@ -82,7 +86,7 @@ namespace Sitecore.ExpressMigration.Wffm.Database
 
             var connectionString = persistentState.GetTargetConnectionString();
             Assert.IsNotNullOrEmpty(connectionString, "Target connection string should be already specified.");
-            var queryRunner = _queryRunnerFactory.CreateRunner(connectionString, new SqlServerConnectionFactory());
+            var queryRunner = _queryRunnerFactory.CreateRunner(connectionString, _sqlServerConnectionFactory);
             var bulkInsert = _bulkInsertFactory.CreateBulkInsert(connectionString);
             return new SqlServerWffm82DataProvider(queryRunner, bulkInsert);
         }

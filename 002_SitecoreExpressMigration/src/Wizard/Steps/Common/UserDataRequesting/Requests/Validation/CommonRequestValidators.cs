@@ -1,6 +1,6 @@
+using Sitecore.ExpressMigration.Core.Configuration;
 using Sitecore.ExpressMigration.Core.Database;
 using Sitecore.ExpressMigration.Core.Database.Sqlite;
-using Sitecore.ExpressMigration.Core.Database.SqlServer;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 
@@ -13,7 +13,7 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Common.UserDataRequesting.Reque
         private IDbConnectionFactory SqlServerConnectionFactory { get; }
 
         [ExcludeFromCodeCoverage]
-        public CommonRequestValidators() : this(new SqlServerConnectionFactory(), new SqliteConnectionFactory())
+        public CommonRequestValidators() : this(ServiceLocator.SqlServerConnectionFactory, new SqliteConnectionFactory())
         {
         }
 
