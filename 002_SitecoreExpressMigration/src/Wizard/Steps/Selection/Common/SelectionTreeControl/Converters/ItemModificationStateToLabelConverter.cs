@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Windows.Data;
+using Sitecore.ExpressMigration.Core.Configuration;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.Globalization;
 
@@ -9,6 +11,14 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeC
   public class ItemModificationStateToLabelConverter : IValueConverter
   {
     private readonly ILocalizationService localizationService;
+
+    /// <summary>
+    /// Runtime wiring for XAML, which creates a converter only through a parameterless constructor.
+    /// </summary>
+    [ExcludeFromCodeCoverage]
+    public ItemModificationStateToLabelConverter() : this(ServiceLocator.LocalizationService)
+    {
+    }
 
     public ItemModificationStateToLabelConverter(ILocalizationService localizationService)
     {

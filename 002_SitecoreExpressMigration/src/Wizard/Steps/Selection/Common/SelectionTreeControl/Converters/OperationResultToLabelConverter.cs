@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Windows.Data;
+using Sitecore.ExpressMigration.Core.Configuration;
 using Sitecore.ExpressMigration.Core.Diagnostics;
 using Sitecore.ExpressMigration.Core.Globalization;
 using Sitecore.ExpressMigration.Core.LocalStorage.Operations;
@@ -10,6 +12,14 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeC
   public class OperationResultToLabelConverter : IValueConverter
   {
     private readonly ILocalizationService localizationService;
+
+    /// <summary>
+    /// Runtime wiring for XAML, which creates a converter only through a parameterless constructor.
+    /// </summary>
+    [ExcludeFromCodeCoverage]
+    public OperationResultToLabelConverter() : this(ServiceLocator.LocalizationService)
+    {
+    }
 
     public OperationResultToLabelConverter(ILocalizationService localizationService)
     {
