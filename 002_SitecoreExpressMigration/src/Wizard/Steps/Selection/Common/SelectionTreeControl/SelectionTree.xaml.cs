@@ -99,6 +99,11 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeC
 
         await driver.InitializeAsync();
 
+        if (!ReferenceEquals(tree.TreeDataSource, newDataSource))
+        {
+          return;
+        }
+
         tree.Driver = driver;
         tree.TreeItems = driver.TreeItems;
       }
