@@ -35,17 +35,25 @@ namespace Sitecore.ExpressMigration.Core.Helpers
 
             using (var enumerator = source.GetEnumerator())
             {
-                var hasElement = enumerator.MoveNext();
-
-                while (hasElement)
+                Task currentTask = null;
+                try
                 {
-                    var current = enumerator.Current;
-                    var currentTask = Task.Run(() => hasElement = enumerator.MoveNext());
-                    yield return current;
+                    var hasElement = enumerator.MoveNext();
 
-                    // Waiting here keeps only one MoveNext in flight and makes hasElement final
-                    // before the loop test.
-                    currentTask.Wait();
+                    while (hasElement)
+                    {
+                        var current = enumerator.Current;
+                        currentTask = Task.Run(() => hasElement = enumerator.MoveNext());
+                        yield return current;
+
+                        // Waiting here keeps only one MoveNext in flight and makes hasElement final
+                        // before the loop test.
+                        currentTask.Wait();
+                    }
+                }
+                finally
+                {
+                    currentTask?.Wait();
                 }
             }
         }
@@ -83,27 +91,34 @@ namespace Sitecore.ExpressMigration.Core.Helpers
             using (var enumerator = source.ToPartitions(size).GetEnumerator())
             {
                 Task task = null;
-                var hasElement = enumerator.MoveNext();
-
-                while (hasElement)
+                try
                 {
-                    var collection = enumerator.Current;
+                    var hasElement = enumerator.MoveNext();
 
-                    // Only a full batch can be followed by another one, so a shorter final batch
-                    // is fetched inline and no background task starts.
-                    if (collection != null && collection.Count == size)
+                    while (hasElement)
                     {
-                        task = Task.Run(() => hasElement = enumerator.MoveNext());
-                    }
-                    else
-                    {
-                        hasElement = enumerator.MoveNext();
-                    }
+                        var collection = enumerator.Current;
 
-                    yield return collection;
+                        // Only a full batch can be followed by another one, so a shorter final batch
+                        // is fetched inline and no background task starts.
+                        if (collection != null && collection.Count == size)
+                        {
+                            task = Task.Run(() => hasElement = enumerator.MoveNext());
+                        }
+                        else
+                        {
+                            hasElement = enumerator.MoveNext();
+                        }
 
-                    // A task left over from an earlier full batch is already complete, so waiting
-                    // on it again returns at once.
+                        yield return collection;
+
+                        // A task left over from an earlier full batch is already complete, so waiting
+                        // on it again returns at once.
+                        task?.Wait();
+                    }
+                }
+                finally
+                {
                     task?.Wait();
                 }
             }
