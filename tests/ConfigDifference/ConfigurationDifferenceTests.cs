@@ -1,5 +1,6 @@
 namespace Sitecore.ExpressMigration.Tests.ConfigDifference
 {
+  using System.IO;
   using System.Xml;
   using Sitecore.Configuration.Building.Patching;
   using Sitecore.ExpressMigration.Core.Data.Instance.Configuration;
@@ -53,6 +54,17 @@ namespace Sitecore.ExpressMigration.Tests.ConfigDifference
         "<!--SXM: The node has been modified--><setting name=\"A\" value=\"10\" />" +
         "<!--SXM: The node has been added--><setting name=\"C\" value=\"3\" />",
         diff.SelectSingleNode("/configuration/sitecore/settings").InnerXml);
+    }
+
+    [Fact]
+    public void DeletedNodeHoldingACommentIsWrittenAsAValidComment()
+    {
+      var comparison = Load(Comparison.Replace("<setting name=\"B\" value=\"2\" />", "<setting name=\"B\" value=\"2\"><!-- old --></setting>"));
+      var diff = CreateFactory().CreateDifferenceResolver().ResolveConfigurationDifference(Load(Source), comparison);
+
+      var written = new StringWriter();
+      diff.Save(written);
+      Assert.Contains("<!--<setting name=\"B\" value=\"2\"><!- - old - -></setting>-->", written.ToString());
     }
 
     [Fact]

@@ -22,9 +22,20 @@ namespace Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.DiffGen
         {
             Assert.ArgumentNotNull(elementContainer, nameof(elementContainer));
             Assert.IsNotNull(elementContainer.Element.OwnerDocument, "elementContainer.Element.OwnerDocument");
-            // Comment text cannot contain "--" or end with "-", so OuterXml holding such sequences
-            // can cause an error when the comment is written.
-            var comment = elementContainer.Element.OwnerDocument.CreateComment(elementContainer.Element.OuterXml);
+            // Comment text cannot contain "--" or end with "-", so such sequences in OuterXml
+            // are split with a space before the comment is created.
+            var commentText = elementContainer.Element.OuterXml;
+            while (commentText.Contains("--"))
+            {
+                commentText = commentText.Replace("--", "- -");
+            }
+
+            if (commentText.EndsWith("-"))
+            {
+                commentText += " ";
+            }
+
+            var comment = elementContainer.Element.OwnerDocument.CreateComment(commentText);
             return comment;
         }
 
