@@ -66,7 +66,7 @@ namespace Sitecore.ExpressMigration.Core.InstanceConfigurationDifference.PatchGe
             Assert.ArgumentNotNull(elementContainer, nameof(elementContainer));
             Assert.ArgumentNotNull(resultDocument, nameof(resultDocument));
             Assert.ArgumentNotNull(sourceInstanceConfiguration, nameof(sourceInstanceConfiguration));
-            var patch = (XmlElement)elementContainer.Element.CloneNode(true);
+            var patch = (XmlElement)resultDocument.ImportNode(elementContainer.Element, true);
             // Elements without a text value are never tagged, even when their definition repeats.
             if (string.IsNullOrEmpty(elementContainer.Element.GetNodeTextValueOrNull()) || this.IsElementDefinitionUnique(elementContainer))
             {
