@@ -71,7 +71,9 @@ namespace Sitecore.ExpressMigration.Core.Migration.Runners
         migration.MigrationRunnerStates[runnerKey] = state = new Collections.SerializableDictionary<string, string>();
       }
 
-      state[property] = value?.ToString();
+      state[property] = value is IConvertible convertValue
+        ? convertValue.ToString(CultureInfo.InvariantCulture)
+        : value?.ToString();
       SaveMigration(migration);
     }
 
