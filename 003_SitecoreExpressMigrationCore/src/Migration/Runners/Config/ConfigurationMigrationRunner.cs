@@ -99,12 +99,12 @@ namespace Sitecore.ExpressMigration.Core.Migration.Runners.Config
 
     private ConfigurationSetMatch ResolveConfigurationSetMatch()
     {
-      // The comparison installation supplies the new file set and the source supplies the old one.
-      var newFilesetLocationProvider = this.MigrationContext.Comparison.Locations.Configuration;
-      var oldFilesetLocationProvider = this.MigrationContext.Source.Locations.Configuration;
+      // The source files are matched against the files of the clean comparison installation.
+      var comparisonConfigLocation = this.MigrationContext.Comparison.Locations.Configuration;
+      var sourceConfigLocation = this.MigrationContext.Source.Locations.Configuration;
 
-      var configurationSetMatchingArgs = new ResolveConfigSetMatchArgs(newFilesetLocationProvider,
-        oldFilesetLocationProvider);
+      var configurationSetMatchingArgs = new ResolveConfigSetMatchArgs(comparisonConfigLocation,
+        sourceConfigLocation);
 
       PipelineRunners.RunPipeline(PipelineService).MigrationConfiguration
         .ResolveConfigurationSetMatch(configurationSetMatchingArgs);
