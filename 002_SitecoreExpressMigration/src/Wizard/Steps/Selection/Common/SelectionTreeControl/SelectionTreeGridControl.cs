@@ -225,13 +225,13 @@ namespace Sitecore.ExpressMigration.Wizard.Steps.Selection.Common.SelectionTreeC
 
     public void MouseWheelLeft()
     {
-      SetHorizontalOffset(HorizontalOffset + MouseWheelDelta);
+      SetHorizontalOffset(HorizontalOffset - MouseWheelDelta);
       ScrollOwner?.InvalidateScrollInfo();
     }
 
     public void MouseWheelRight()
     {
-      SetHorizontalOffset(HorizontalOffset - MouseWheelDelta);
+      SetHorizontalOffset(HorizontalOffset + MouseWheelDelta);
       DoInvalidateScrollInfo();
     }
 
